@@ -1,8 +1,6 @@
 using Autofac;
-using Hardcodet.Wpf.TaskbarNotification;
-using Caltevia.Empower.DataClient.Shared;
+using H.NotifyIcon;
 using Caltevia.Empower.DataClient.Sync.IoC;
-using Caltevia.Empower.DataClient.Sync.Shared.Activation;
 using System;
 using System.Windows;
 using System.Windows.Threading;

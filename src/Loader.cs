@@ -1,5 +1,4 @@
 using Autofac;
-using Microsoft.AspNetCore;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Caltevia.Empower.DataClient.AccessContracts.LocalRepositories;

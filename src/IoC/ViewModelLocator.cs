@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.IO.Abstractions;
 using System.Linq;
@@ -10,7 +9,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using caltevia.Common.Core;
 using caltevia.Common.Core.Async;
 using caltevia.Common.Core.Helper;

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics.CodeAnalysis;
 
 namespace Caltevia.Empower.DataClient.Sync.Properties;
 

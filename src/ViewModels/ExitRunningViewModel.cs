@@ -1,5 +1,4 @@
 #nullable enable
-using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
 using Caltevia.Empower.DataClient.Sync.Properties;
 

@@ -1,6 +1,5 @@
 #nullable enable
 using System.Windows.Input;
-using caltevia.empower.DataClient.Common.Contracts;
 using Caltevia.Empower.DataClient.Sync.Properties;
 
 namespace Caltevia.Empower.DataClient.Sync.ViewModels;

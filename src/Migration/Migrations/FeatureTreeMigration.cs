@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using caltevia.Common.Core.Helper;
 using caltevia.Common.Core.Logging;
 using caltevia.empower.DataClient.Plugins.Contracts;
