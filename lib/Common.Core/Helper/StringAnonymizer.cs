@@ -1,0 +1,19 @@
+namespace caltevia.Common.Core.Helper;
+
+/// <summary>
+/// Replaces the operating system user's name in paths and URLs with a placeholder.
+/// </summary>
+public class StringAnonymizer : IStringAnonymizer
+{
+    private const string Placeholder = "<user>";
+
+    public string TryAnonymizePathOrUrl(string pathOrUrl)
+    {
+        if (string.IsNullOrEmpty(pathOrUrl) || string.IsNullOrEmpty(Environment.UserName))
+        {
+            return pathOrUrl;
+        }
+
+        return pathOrUrl.Replace(Environment.UserName, Placeholder, StringComparison.OrdinalIgnoreCase);
+    }
+}

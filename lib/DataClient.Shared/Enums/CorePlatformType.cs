@@ -1,0 +1,10 @@
+namespace Caltevia.Empower.DataClient.Shared.Enums;
+
+/// <summary>
+/// The platform flavour stored in the settings database.
+/// </summary>
+public enum CorePlatformType
+{
+    Classic,
+    Enterprise
+}
