@@ -14,12 +14,9 @@ using caltevia.Common.Core;
 using caltevia.Common.Core.Async;
 using caltevia.Common.Core.Helper;
 using caltevia.Common.Core.Logging;
-using caltevia.empower.DataClient.AccessContracts;
 using caltevia.empower.DataClient.AccessContracts.Dispatchers;
 using caltevia.empower.DataClient.AccessContracts.Service;
-using caltevia.empower.DataClient.Common;
 using caltevia.empower.DataClient.Common.Contracts;
-using caltevia.empower.DataClient.Common.Contracts.Enums;
 using Caltevia.Empower.DataClient.RESTAccess.AutoDiscovery;
 using Caltevia.Empower.DataClient.RESTAccess.SyncQueuing;
 using Caltevia.Empower.DataClient.RESTAccess.Token;
@@ -30,7 +27,6 @@ using Caltevia.Empower.DataClient.Shared.Model.FileUpload;
 using Caltevia.Empower.DataClient.Shared.Model.SyncState;
 using Caltevia.Empower.DataClient.Shared.SyncState;
 using Caltevia.Empower.DataClient.Sync.Events;
-using Caltevia.Empower.DataClient.Sync.Shared.Config;
 using Caltevia.Empower.DataClient.Sync.UI;
 using Caltevia.Empower.DataClient.Sync.ViewModels;
 using caltevia.empower.UI.Common.Branding;
@@ -392,7 +388,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                                 // run, including duplicates that the dedup check below drops.
                                 var balloonVM = new UploadStartedNotificationViewModel(enqueuedPaths.Count);
                                 content.DataContext = balloonVM;
-                                App.CurrentApp.NotifyIcon.ShowCustomBalloon(
+                                App.CurrentApp.NotifyIcon?.ShowCustomBalloon(
                                     content,
                                     PopupAnimation.Slide,
                                     MESSAGE_NOTIFICATION_DISPLAY_LENGTH_IN_MS);
@@ -599,7 +595,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                                     var content = new FancyBalloon();
                                     var balloonVM = new UploadFinishedNotificationViewModel(vmToRemove.Name);
                                     content.DataContext = balloonVM;
-                                    App.CurrentApp.NotifyIcon.ShowCustomBalloon(
+                                    App.CurrentApp.NotifyIcon?.ShowCustomBalloon(
                                         content,
                                         PopupAnimation.Slide,
                                         MESSAGE_NOTIFICATION_DISPLAY_LENGTH_IN_MS);
@@ -678,7 +674,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                                 var content = new FancyBalloon();
                                 var balloonVM = new UploadFailedNotificationViewModel(vmToRemove.Name);
                                 content.DataContext = balloonVM;
-                                App.CurrentApp.NotifyIcon.ShowCustomBalloon(
+                                App.CurrentApp.NotifyIcon?.ShowCustomBalloon(
                                     content,
                                     PopupAnimation.Slide,
                                     MESSAGE_NOTIFICATION_DISPLAY_LENGTH_IN_MS);

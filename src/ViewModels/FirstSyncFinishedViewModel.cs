@@ -41,7 +41,7 @@ public class FirstSyncFinishedViewModel : HostedControlBaseViewModel
 
     private void CloseWindow()
     {
-        App.CurrentApp.NotifyIcon.TrayPopupResolved.IsOpen = false;   
+        App.CurrentApp.NotifyIcon?.TrayPopupResolved.IsOpen = false;   
     }
 
 }

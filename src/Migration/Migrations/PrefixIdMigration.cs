@@ -169,20 +169,20 @@ public class PrefixIdMigration : MigrationBase
             // Copy all properties:
             document.CopyTo(migratedDocument);
 
-            // AsString on a Guid value yields its text form, so the document is stored with a
+            // RawValue.ToString() on a Guid value yields its text form, so the document is stored with a
             // string _id and a string FolderId. FolderId and BinarySet must be present in every
             // element, otherwise this throws.
-            migratedDocument[ID_FIELD_NAME] = migratedDocument[ID_FIELD_NAME].AsString;
-            migratedDocument["FolderId"] = migratedDocument["FolderId"].AsString;
+            migratedDocument[ID_FIELD_NAME] = migratedDocument[ID_FIELD_NAME].RawValue.ToString();
+            migratedDocument["FolderId"] = migratedDocument["FolderId"].RawValue.ToString();
 
             var binarySet = migratedDocument["BinarySet"].AsDocument;
-            binarySet[ID_FIELD_NAME] = binarySet[ID_FIELD_NAME].AsString;
+            binarySet[ID_FIELD_NAME] = binarySet[ID_FIELD_NAME].RawValue.ToString();
 
             // Optional references are converted only when set, so a null value stays null instead
             // of becoming text.
             if (!migratedDocument["ThumbnailId"].IsNull)
             {
-                migratedDocument["ThumbnailId"] = migratedDocument["ThumbnailId"].AsString;
+                migratedDocument["ThumbnailId"] = migratedDocument["ThumbnailId"].RawValue.ToString();
             }
 
             documentsMigrated.Add(migratedDocument);
@@ -214,7 +214,7 @@ public class PrefixIdMigration : MigrationBase
             // Copy all properties:
             document.CopyTo(migratedDocument);
 
-            migratedDocument[ID_FIELD_NAME] = migratedDocument[ID_FIELD_NAME].AsString;
+            migratedDocument[ID_FIELD_NAME] = migratedDocument[ID_FIELD_NAME].RawValue.ToString();
 
             documentsMigrated.Add(migratedDocument);
         }
@@ -242,22 +242,22 @@ public class PrefixIdMigration : MigrationBase
             // Copy all properties:
             document.CopyTo(migratedDocument);
 
-            migratedDocument[ID_FIELD_NAME] = migratedDocument[ID_FIELD_NAME].AsString;
-            migratedDocument["PresentationElementId"] = migratedDocument["PresentationElementId"].AsString;
+            migratedDocument[ID_FIELD_NAME] = migratedDocument[ID_FIELD_NAME].RawValue.ToString();
+            migratedDocument["PresentationElementId"] = migratedDocument["PresentationElementId"].RawValue.ToString();
 
             if (!migratedDocument["ThumbnailId"].IsNull)
             {
-                migratedDocument["ThumbnailId"] = migratedDocument["ThumbnailId"].AsString;
+                migratedDocument["ThumbnailId"] = migratedDocument["ThumbnailId"].RawValue.ToString();
             }
 
             if (!migratedDocument["FolderId"].IsNull)
             {
-                migratedDocument["FolderId"] = migratedDocument["FolderId"].AsString;
+                migratedDocument["FolderId"] = migratedDocument["FolderId"].RawValue.ToString();
             }
 
             if (!migratedDocument["FirstBinarySetId"].IsNull)
             {
-                migratedDocument["FirstBinarySetId"] = migratedDocument["FirstBinarySetId"].AsString;
+                migratedDocument["FirstBinarySetId"] = migratedDocument["FirstBinarySetId"].RawValue.ToString();
             }
 
             documentsMigrated.Add(migratedDocument);
@@ -289,7 +289,7 @@ public class PrefixIdMigration : MigrationBase
             // Each entry in the array is converted, so an id list such as [guidA, guidB] becomes
             // two strings in the same order; an empty array stays empty.
             var elementIdsCollection = migratedDocument["ElementIds"].AsArray;
-            migratedDocument["ElementIds"] = new BsonArray(elementIdsCollection.Select(x => new BsonValue(x.AsString)));
+            migratedDocument["ElementIds"] = new BsonArray(elementIdsCollection.Select(x => new BsonValue(x.RawValue.ToString())));
 
             documentsMigrated.Add(migratedDocument);
         }
@@ -317,11 +317,11 @@ public class PrefixIdMigration : MigrationBase
             // Copy all properties:
             document.CopyTo(migratedDocument);
 
-            migratedDocument[ID_FIELD_NAME] = migratedDocument[ID_FIELD_NAME].AsString;
+            migratedDocument[ID_FIELD_NAME] = migratedDocument[ID_FIELD_NAME].RawValue.ToString();
 
             if(!migratedDocument["ParentFolderId"].IsNull)
             {
-                migratedDocument["ParentFolderId"] = migratedDocument["ParentFolderId"].AsString;
+                migratedDocument["ParentFolderId"] = migratedDocument["ParentFolderId"].RawValue.ToString();
             }
 
             documentsMigrated.Add(migratedDocument);
@@ -351,7 +351,7 @@ public class PrefixIdMigration : MigrationBase
             document.CopyTo(migratedDocument);
 
             // Only TemplateElementId is rewritten here; _id is left as it is.
-            migratedDocument["TemplateElementId"] = migratedDocument["TemplateElementId"].AsString;
+            migratedDocument["TemplateElementId"] = migratedDocument["TemplateElementId"].RawValue.ToString();
 
             documentsMigrated.Add(migratedDocument);
         }
@@ -380,7 +380,7 @@ public class PrefixIdMigration : MigrationBase
             document.CopyTo(migratedDocument);
 
             // Only BinarySetId is converted; the document's own _id keeps its stored type.
-            migratedDocument["BinarySetId"] = migratedDocument["BinarySetId"].AsString;
+            migratedDocument["BinarySetId"] = migratedDocument["BinarySetId"].RawValue.ToString();
 
             documentsMigrated.Add(migratedDocument);
         }

@@ -203,10 +203,9 @@ IServiceConfiguration serviceConfiguration)
         var currentEndpoints = _serviceConfiguration.GetServerEndpoints(ConfigCacheMode.Local);
         var endpointDirectories = currentEndpoints.Select(x => x.ServerName);
 
-        // This keeps entries whose full path equals a server name. It uses Contains on strings,
-        // which is ordinal and case-sensitive, so a match needs ServerName to be in the same form
-        // as FullName.
-        result = result.Where(x => endpointDirectories.Contains(x)).ToList();
+        // This keeps entries whose folder name equals a server name. It uses Contains on strings,
+        // which is ordinal and case-sensitive.
+        result = result.Where(x => endpointDirectories.Contains(Path.GetFileName(x))).ToList();
 
         return result;
     }

@@ -1,0 +1,8 @@
+namespace caltevia.empower.DataClient.AccessContracts.Service;
+
+/// <summary>
+/// The sync index of one local database.
+/// </summary>
+public interface ISyncIndexService
+{
+}

@@ -1,0 +1,25 @@
+using Caltevia.Empower.DataClient.Shared.Enums;
+using Caltevia.Empower.DataClient.Shared.FileSystem;
+
+namespace Caltevia.Empower.DataClient.LiteDBAccess.Provider;
+
+/// <summary>
+/// The "Favorite" collection. An old presentation favourite is a favourite document that still carries a
+/// PresentationElementId (favourites now point at library elements only).
+/// </summary>
+public class FavoriteLiteDbProvider : LiteDbRepositoryBase, IFavoriteLiteDbProvider
+{
+    private const string CollectionName = "Favorite";
+    private const string OldPresentationFavorite = "$.PresentationElementId != null";
+
+    public FavoriteLiteDbProvider(DbFileProviderType type, Func<DbFileProviderType, IDbFileProvider> createDbFileProvider)
+        : base(type, createDbFileProvider)
+    {
+    }
+
+    public bool ExistsOldPresentationFavorites() =>
+        Read(db => db.CollectionExists(CollectionName) && db.GetCollection(CollectionName).Exists(OldPresentationFavorite), false);
+
+    public void CleanUpOldPresentationFavorites() =>
+        Read(db => db.CollectionExists(CollectionName) && db.GetCollection(CollectionName).DeleteMany(OldPresentationFavorite) > 0, false);
+}

@@ -1,0 +1,14 @@
+namespace caltevia.empower.DataClient.Plugins.Contracts.WebBrowser;
+
+/// <summary>
+/// The result of a plug-in's browser window; serializable so it passes by value.
+/// </summary>
+[Serializable]
+public class PluginWebBrowserData
+{
+    public Uri Uri { get; set; }
+
+    public string Body { get; set; }
+
+    public PluginBrowserResultState State { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace Caltevia.Empower.DataClient.RESTAccess.Token;
+
+/// <summary>
+/// Requests a token from the server in one way of signing in.
+/// </summary>
+public interface ITokenRequester
+{
+}

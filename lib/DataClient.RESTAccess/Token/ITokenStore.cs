@@ -1,0 +1,8 @@
+namespace Caltevia.Empower.DataClient.RESTAccess.Token;
+
+/// <summary>
+/// Keeps the tokens between runs.
+/// </summary>
+public interface ITokenStore
+{
+}

@@ -1,0 +1,9 @@
+namespace Caltevia.Empower.DataClient.Shared.Contract;
+
+/// <summary>
+/// The folders where product manifests may lie.
+/// </summary>
+public interface IManifestPathProvider
+{
+    IEnumerable<string> GetPossibleManifestDirectories();
+}
