@@ -58,6 +58,8 @@ namespace Caltevia.Empower.DataClient.Sync
                 if (!_loader.ComponentContainer.Resolve<Caltevia.Empower.DataClient.Shared.Contract.IServiceConfiguration>().GetActiveServerEndpoint().IsLocal)
                 {
                     NotifyIcon = (TaskbarIcon)FindResource("NotifyIcon");
+                    // A tray icon declared as a resource enters the notification area only once created.
+                    NotifyIcon.ForceCreate(false);
                 }
 
                 var locator = _loader.ComponentContainer.Resolve<ViewModelLocator>();

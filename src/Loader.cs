@@ -19,7 +19,6 @@ using Caltevia.Empower.DataClient.Sync.IoC.Modules;
 using Caltevia.Empower.DataClient.Sync.Migration.MigrationIoC;
 using Caltevia.Empower.DataClient.Sync.Shared.Activation;
 using Caltevia.Empower.DataClient.Sync.Shared.IoC;
-using Caltevia.Empower.DataClient.Sync.Shared.IoC.Modules;
 using Caltevia.Empower.DataClient.Sync.Shared.Migration.Contracts;
 using Caltevia.Empower.DataClient.Sync.Shared.Migration.Models;
 using caltevia.Empower.DataClient.Manifest;

@@ -1,5 +1,5 @@
-// Stand-in for the solution activation service, which activates the solutions the user is
-// licensed for. Instead it logs that it activates nothing and returns.
+// Stand-in for the solution activation service, which activates the solutions configured on the
+// server. Instead it logs that it activates nothing and returns.
 using caltevia.Common.Core.Logging;
 
 namespace Caltevia.Empower.DataClient.Sync.Shared.Activation;

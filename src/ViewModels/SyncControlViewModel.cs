@@ -4,7 +4,6 @@ using caltevia.Common.Wpf.Mvvm.Commands;
 using caltevia.Common.Wpf.Mvvm.ViewModels.Base;
 using Caltevia.Empower.DataClient.Shared.Contract;
 using Caltevia.Empower.DataClient.Shared.EventHandlers;
-using Caltevia.Empower.DataClient.Shared.Model.SyncState;
 using Caltevia.Empower.DataClient.Shared.SyncState;
 using Caltevia.Empower.DataClient.Sync.Events;
 

@@ -6,8 +6,7 @@ using Caltevia.Empower.DataClient.Sync.Properties;
 namespace Caltevia.Empower.DataClient.Sync.ViewModels;
 
 /// <summary>
-/// Model of the tray icon itself: its tooltip. Created when App makes it the icon's DataContext,
-/// which is also when the icon is put into the notification area.
+/// Model of the tray icon itself: its tooltip.
 /// </summary>
 public class SyncViewModel
 {
@@ -21,7 +20,6 @@ public class SyncViewModel
             ToolTipText = isOnlineMode
                 ? $"{SyncResources.Sync_TrayTooltip} - {SyncResources.Sync_OnlineMode}"
                 : $"{SyncResources.Sync_TrayTooltip} - {serverName}";
-            CreateTrayIcon();
         }
         catch (Exception e)
         {
@@ -31,12 +29,4 @@ public class SyncViewModel
 
     /// <summary>Tooltip of the tray icon: program name and active server (or online mode).</summary>
     public string ToolTipText { get; }
-
-    /// <summary>
-    /// A tray icon declared as a resource only appears in the notification area once created.
-    /// </summary>
-    private static void CreateTrayIcon()
-    {
-        App.CurrentApp?.NotifyIcon?.ForceCreate(false);
-    }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using caltevia.Common.Core.Helper;
 using caltevia.Common.Core.Logging;
-using caltevia.empower.DataClient.Plugins.Contracts;
 using Caltevia.Empower.DataClient.AccessContracts.LocalRepositories;
 using Caltevia.Empower.DataClient.Shared.Enums;
 using Caltevia.Empower.DataClient.Shared.Model;
