@@ -4,6 +4,11 @@ using caltevia.Common.Core.Helper;
 using caltevia.Common.Core.Logging;
 using caltevia.empower.DataClient.Common.Contracts;
 using caltevia.empower.DataClient.Common.Contracts.ServerConfiguration;
+using caltevia.empower.UI.Common.Branding;
+using Caltevia.Empower.DataClient.AccessContracts.LocalRepositories;
+using Caltevia.Empower.DataClient.LiteDBAccess.LocalRepositories;
+using Caltevia.Empower.DataClient.Shared.FileSystem;
+using Caltevia.Empower.DataClient.Shared.Model.Settings;
 using Caltevia.Empower.DataClient.RESTAccess.Token;
 using Caltevia.Empower.DataClient.Shared.Contract;
 using Caltevia.Empower.DataClient.Shared.Enums;
@@ -189,6 +194,23 @@ public class UiTests
 
         Assert.Equal(("Server (2.1)", true), (entry.ServerName, entry.IsOnline));
         Assert.Equal(("Server", false), (defaultEntry.ServerName, defaultEntry.IsOnline));
+    }
+
+    [Fact]
+    public async Task BrandingColourComesFromTheSettingsOrTheDefault()
+    {
+        using var root = new TestDataRoot();
+        _configuration.ActiveServerSyncDirectory = root.Path;
+        var fileSystem = new FileSystem();
+        ISettingsLocalRepository CreateRepository(DbFileProviderType type) =>
+            new SettingsLocalRepository(type, t => new DbFileProvider(t, _configuration, fileSystem));
+        var provider = new BrandingColorProvider(CreateRepository);
+        var defaultColour = await provider.GetBrandingColorString();
+
+        await CreateRepository(DbFileProviderType.Primary).CreateOrUpdateCache(
+            new[] { new Setting { Name = "client.core.BrandingColor", Value = "#123456" } });
+
+        Assert.Equal((await provider.GetDefaultBrandingColorString(), "#123456"), (defaultColour, await provider.GetBrandingColorString()));
     }
 
     private DefaultControlViewModel CreateDefaultPanel() =>
