@@ -1,5 +1,5 @@
 // Stand-in for the plug-in service, which finds the plug-ins of the synced folders and registers
-// them with the plug-in host. Instead it logs, starts the plug-in host (which loads none) and returns.
+// them with the plug-in host. Instead it takes the plug-in host (which loads none), logs and returns.
 using caltevia.Common.Core.Logging;
 using caltevia.empower.DataClient.Plugins.Contracts;
 using Caltevia.Empower.DataClient.Shared.Enums;
@@ -11,22 +11,16 @@ namespace caltevia.empower.DataClient.AccessContracts.Plugins;
 /// </summary>
 public class PluginService : IPluginService
 {
-    private readonly Lazy<IPluginHost> _pluginHost;
     private readonly ILogWrapper _logWrapper;
 
-    /// <summary>
-    /// The host is made on first registration: it needs the UI dispatcher.
-    /// </summary>
-    public PluginService(Lazy<IPluginHost> pluginHost, ILogWrapper logWrapper)
+    public PluginService(IPluginHost pluginHost, ILogWrapper logWrapper)
     {
-        _pluginHost = pluginHost;
         _logWrapper = logWrapper;
     }
 
     public Task RegisterPluginsForFolders(ConnectionMode connectionMode)
     {
         _logWrapper.Info("Plug-in service stand-in ({0}): no plug-ins are registered.", connectionMode);
-        _ = _pluginHost.Value;
 
         return Task.CompletedTask;
     }

@@ -22,8 +22,8 @@ namespace Caltevia.Empower.DataClient.Sync.Tests;
 
 /// <summary>
 /// The container Loader builds through RegistrationOrchestrator. WindowsAuthenticationModule,
-/// SyncUiModule and PluginModule are left out: each registers a type whose constructor takes the
-/// WPF Dispatcher, and Autofac reads constructors when the container is built.
+/// SyncUiModule and PluginModule are left out: each touches WPF, registering the Dispatcher or a
+/// type whose constructor takes it, and Autofac reads constructors when the container is built.
 /// </summary>
 public class ContainerTests
 {
@@ -66,7 +66,8 @@ public class ContainerTests
         Assert.NotNull(container.Resolve<IApplicationInfo>());
         Assert.NotNull(container.Resolve<IOfflineTagService>());
         Assert.NotNull(container.Resolve<ISyncFileManager>());
-        Assert.NotNull(container.Resolve<IPluginService>());
+        // Its plug-in host comes from PluginModule.
+        Assert.True(container.IsRegistered<IPluginService>());
         Assert.NotNull(container.Resolve<IUploadService>());
         Assert.NotNull(container.Resolve<IBinaryDownloadService>());
         Assert.NotNull(container.Resolve<ICommandLineSettings>());

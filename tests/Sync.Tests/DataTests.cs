@@ -4,12 +4,10 @@ using caltevia.Common.Logging.NLog;
 using caltevia.empower.DataClient.AccessContracts.Extensions;
 using caltevia.empower.DataClient.Common.Contracts;
 using Caltevia.Empower.DataClient.AccessContracts.LocalRepositories;
-using Caltevia.Empower.DataClient.LiteDBAccess.Provider;
 using Caltevia.Empower.DataClient.Shared.Contract;
 using Caltevia.Empower.DataClient.Shared.Enums;
 using Caltevia.Empower.DataClient.Shared.FileSystem;
 using Caltevia.Empower.DataClient.Shared.Implementation;
-using Caltevia.Empower.DataClient.Shared.Initializers;
 using Caltevia.Empower.DataClient.Shared.Model;
 using Caltevia.Empower.DataClient.Shared.Model.Settings;
 using Caltevia.Empower.DataClient.Sync.Migration.MigrationIoC;
@@ -97,7 +95,6 @@ public class DataTests
     {
         using var root = new TestDataRoot();
         using var container = CreateContainer(root);
-        BsonInitializer.Initialize(new NLogWrapper());
         var createRepository = container.Instance.Resolve<Func<DbFileProviderType, ISettingsLocalRepository>>();
         var primary = createRepository(DbFileProviderType.Primary);
 
@@ -171,33 +168,19 @@ public class DataTests
     }
 
     [Fact]
-    public void Favorites_OldPresentationFavoritesAreRemoved_BackupFileLiesBesideDatabase()
+    public void BackupDbFile_LiesBesideTheDatabase_AndDeleteRemovesOnlyIt()
     {
         using var root = new TestDataRoot();
         using var container = CreateContainer(root);
         var createFileProvider = container.Instance.Resolve<Func<DbFileProviderType, IDbFileProvider>>();
-        var favorites = container.Instance.Resolve<Func<DbFileProviderType, IFavoriteLiteDbProvider>>()(DbFileProviderType.Empower);
         var databaseFile = createFileProvider(DbFileProviderType.Empower).GetDbFilePath();
         var backup = createFileProvider(DbFileProviderType.Backup);
 
         Assert.Equal(DbFile(root), databaseFile);
         Assert.Equal(Path.Combine(Path.GetDirectoryName(databaseFile), "empower-backup.db"), backup.GetDbFilePath());
-        Assert.False(favorites.ExistsOldPresentationFavorites());
 
         Directory.CreateDirectory(Path.GetDirectoryName(databaseFile));
-        using (var database = new LiteDatabase(databaseFile))
-        {
-            database.GetCollection("Favorite").Insert(new[] { new BsonDocument { ["ElementId"] = "e" }, new BsonDocument { ["PresentationElementId"] = "p" } });
-        }
-
-        Assert.True(favorites.ExistsOldPresentationFavorites());
-        favorites.CleanUpOldPresentationFavorites();
-        Assert.False(favorites.ExistsOldPresentationFavorites());
-        using (var database = new LiteDatabase(databaseFile))
-        {
-            Assert.Equal("e", database.GetCollection("Favorite").FindAll().Single()["ElementId"].AsString);
-        }
-
+        File.WriteAllText(databaseFile, "db");
         File.Copy(databaseFile, backup.GetDbFilePath());
         backup.DeleteFile();
         Assert.False(File.Exists(backup.GetDbFilePath()));

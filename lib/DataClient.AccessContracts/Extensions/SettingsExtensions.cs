@@ -10,32 +10,17 @@ public static class SettingsExtensions
 {
     /// <summary>
     /// The value of the setting named <paramref name="key"/> (exact match) as T: enums by member name or
-    /// number, ignoring case; other types through invariant-culture conversion. default(T) when the setting
-    /// is missing, empty or not convertible.
+    /// number, ignoring case, default(T) when the setting is missing or names no member; other types
+    /// through invariant-culture conversion.
     /// </summary>
     public static T GetSettingValue<T>(this IEnumerable<Setting> settings, string key)
     {
-        var value = settings?.FirstOrDefault(s => s.Name == key)?.Value;
-        if (string.IsNullOrWhiteSpace(value))
+        var value = settings.FirstOrDefault(s => s.Name == key)?.Value;
+        if (typeof(T).IsEnum)
         {
-            return default;
+            return Enum.TryParse(typeof(T), value?.Trim(), true, out var member) && Enum.IsDefined(typeof(T), member) ? (T)member : default;
         }
 
-        var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-        try
-        {
-            if (type.IsEnum)
-            {
-                return Enum.TryParse(type, value.Trim(), true, out var enumValue) && Enum.IsDefined(type, enumValue)
-                    ? (T)enumValue
-                    : default;
-            }
-
-            return (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-        }
-        catch (Exception e) when (e is FormatException or InvalidCastException or OverflowException)
-        {
-            return default;
-        }
+        return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
     }
 }

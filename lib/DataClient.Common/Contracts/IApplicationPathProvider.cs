@@ -1,7 +1,7 @@
 namespace caltevia.empower.DataClient.Common.Contracts;
 
 /// <summary>
-/// Paths of the running program. The program registers it for the migrations; none of its members is called yet.
+/// Paths of the running program. Registered for the migrations; nothing calls it, so it has no members.
 /// </summary>
 public interface IApplicationPathProvider
 {

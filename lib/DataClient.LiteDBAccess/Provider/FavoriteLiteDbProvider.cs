@@ -18,8 +18,8 @@ public class FavoriteLiteDbProvider : LiteDbRepositoryBase, IFavoriteLiteDbProvi
     }
 
     public bool ExistsOldPresentationFavorites() =>
-        Read(db => db.CollectionExists(CollectionName) && db.GetCollection(CollectionName).Exists(OldPresentationFavorite), false);
+        Read(db => db.GetCollection(CollectionName).Exists(OldPresentationFavorite), false);
 
     public void CleanUpOldPresentationFavorites() =>
-        Read(db => db.CollectionExists(CollectionName) && db.GetCollection(CollectionName).DeleteMany(OldPresentationFavorite) > 0, false);
+        Read(db => db.GetCollection(CollectionName).DeleteMany(OldPresentationFavorite), 0);
 }

@@ -10,8 +10,8 @@ namespace Caltevia.Empower.DataClient.Shared.FileSystem;
 /// </summary>
 public class DbFileProvider : IDbFileProvider
 {
-    public const string DbFileName = "empower.db";
-    public const string BackupDbFileName = "empower-backup.db";
+    private const string DbFileName = "empower.db";
+    private const string BackupDbFileName = "empower-backup.db";
 
     private readonly DbFileProviderType _type;
     private readonly IServiceConfiguration _serviceConfiguration;

@@ -26,20 +26,14 @@ public class SyncVersionProvider : ISyncVersionProvider
 
     public void SetIsSyncRequired(bool syncRequired)
     {
-        var path = GetPath(SyncRequiredFileName);
-        if (!syncRequired)
+        if (syncRequired)
         {
-            // File.Delete throws on Windows when the folder is missing.
-            if (_fileSystem.File.Exists(path))
-            {
-                _fileSystem.File.Delete(path);
-            }
-
-            return;
+            Write(SyncRequiredFileName, string.Empty);
         }
-
-        _fileSystem.Directory.CreateDirectory(_fileSystem.Path.GetDirectoryName(path));
-        _fileSystem.File.WriteAllText(path, string.Empty);
+        else if (GetIsSyncRequired())
+        {
+            _fileSystem.File.Delete(GetPath(SyncRequiredFileName));
+        }
     }
 
     public Version GetLastSyncVersion()
@@ -51,11 +45,12 @@ public class SyncVersionProvider : ISyncVersionProvider
             : null;
     }
 
-    public void SetLastSyncVersion(Version version)
+    public void SetLastSyncVersion(Version version) => Write(VersionFileName, version.ToString());
+
+    private void Write(string fileName, string text)
     {
-        var path = GetPath(VersionFileName);
-        _fileSystem.Directory.CreateDirectory(_fileSystem.Path.GetDirectoryName(path));
-        _fileSystem.File.WriteAllText(path, version.ToString());
+        _fileSystem.Directory.CreateDirectory(_applicationInfo.GetApplicationDataPath(false));
+        _fileSystem.File.WriteAllText(GetPath(fileName), text);
     }
 
     private string GetPath(string fileName) => _fileSystem.Path.Combine(_applicationInfo.GetApplicationDataPath(false), fileName);

@@ -3,8 +3,6 @@ using caltevia.empower.DataClient.AccessContracts.Dispatchers;
 using caltevia.empower.DataClient.AccessContracts.Plugins;
 using Caltevia.Empower.DataClient.AccessContracts.Service;
 using caltevia.empower.DataClient.AccessContracts.Service;
-using caltevia.empower.DataClient.Plugins.Contracts;
-using caltevia.empower.DataClient.Plugins.Host;
 using Caltevia.Empower.DataClient.RESTAccess.AutoDiscovery;
 using Caltevia.Empower.DataClient.RESTAccess.SyncQueuing;
 using Caltevia.Empower.DataClient.RESTAccess.Token;
@@ -44,10 +42,10 @@ public class RegistrationOrchestrator : IRegistrationOrchestrator
         builder.RegisterModule<CacheModule>();
         builder.RegisterModule<ServiceModule>();
 
-        // Single instances: the schedulers and the upload service run timers for the whole
+        // Single instances: the sync scheduler and the upload service run timers for the whole
         // run, and the token handler's sign-out must be seen by every user of it.
         builder.RegisterType<SyncScheduler>().AsSelf().SingleInstance();
-        builder.RegisterType<CacheCleanupScheduler>().AsSelf().SingleInstance();
+        builder.RegisterType<CacheCleanupScheduler>().AsSelf();
         builder.RegisterType<UploadService>().As<IUploadService>().SingleInstance();
         builder.RegisterType<TokenHandler>().As<ITokenHandler>().SingleInstance();
         builder.RegisterType<HealthChecker>().As<IHealthChecker>();
@@ -55,9 +53,6 @@ public class RegistrationOrchestrator : IRegistrationOrchestrator
         builder.RegisterType<OfflineTagService>().As<IOfflineTagService>();
         builder.RegisterType<SyncFileManager>().As<ISyncFileManager>();
         builder.RegisterType<PluginService>().As<IPluginService>();
-        // The plug-in module registers the host again, with what the host needs. Registered here too
-        // so the plug-in service, which makes the host only on first use, resolves without them.
-        builder.RegisterType<DotNetCorePluginHost>().As<IPluginHost>().SingleInstance();
         builder.RegisterType<SyncIndexService>().As<ISyncIndexService>();
         builder.RegisterType<UserDispatcher>().As<IUserDispatcher>();
         builder.RegisterType<ServerAutoDiscovery>().As<IAutoDiscovery>();

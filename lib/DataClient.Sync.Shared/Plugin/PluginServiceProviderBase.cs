@@ -8,11 +8,13 @@ using System.IO.Abstractions;
 namespace Caltevia.Empower.DataClient.Sync.Shared.Plugin;
 
 /// <summary>
-/// Hands plug-ins the services it was built with; the host program supplies the browser
-/// factory, since the windows belong to it.
+/// Hands plug-ins the browser factory, which the host program supplies, since the windows belong to it.
 /// </summary>
 public abstract class PluginServiceProviderBase : IPluginServiceProvider
 {
+    /// <summary>
+    /// Takes the services a plug-in may be handed; nothing asks for them, so none is kept.
+    /// </summary>
     protected PluginServiceProviderBase(
         IApplicationInfo applicationInfo,
         IServiceConfiguration serviceConfiguration,
@@ -20,22 +22,7 @@ public abstract class PluginServiceProviderBase : IPluginServiceProvider
         IFileSystem fileSystem,
         ILocalCallbackUriProvider localCallbackUriProvider)
     {
-        ApplicationInfo = applicationInfo;
-        ServiceConfiguration = serviceConfiguration;
-        TokenStore = tokenStore;
-        FileSystem = fileSystem;
-        LocalCallbackUriProvider = localCallbackUriProvider;
     }
-
-    public IApplicationInfo ApplicationInfo { get; }
-
-    public IServiceConfiguration ServiceConfiguration { get; }
-
-    public ITokenStore TokenStore { get; }
-
-    public IFileSystem FileSystem { get; }
-
-    public ILocalCallbackUriProvider LocalCallbackUriProvider { get; }
 
     /// <summary>
     /// Asks the host program for a factory on each get.

@@ -5,5 +5,4 @@ namespace caltevia.empower.DataClient.Plugins.Contracts.Token;
 /// </summary>
 public interface ILocalCallbackUriProvider
 {
-    Uri GetLocalCallbackUri();
 }

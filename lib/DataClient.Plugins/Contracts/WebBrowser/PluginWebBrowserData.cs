@@ -1,9 +1,8 @@
 namespace caltevia.empower.DataClient.Plugins.Contracts.WebBrowser;
 
 /// <summary>
-/// The result of a plug-in's browser window; serializable so it passes by value.
+/// The result of a plug-in's browser window.
 /// </summary>
-[Serializable]
 public class PluginWebBrowserData
 {
     public Uri Uri { get; set; }

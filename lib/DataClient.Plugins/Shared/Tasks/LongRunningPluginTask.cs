@@ -1,17 +1,13 @@
 namespace caltevia.empower.DataClient.Plugins.Shared.Tasks;
 
 /// <summary>
-/// Starts work for a plug-in that the plug-in may cancel.
+/// Starts work for a plug-in.
 /// </summary>
 public static class LongRunningPluginTask
 {
     /// <summary>
-    /// Runs the work at once with a cancellation source of its own.
+    /// Runs the work at once; nothing cancels it, so its token never fires.
     /// </summary>
-    public static LongRunningPluginTask<T> Start<T>(Func<CancellationTokenSource, Task<T>> work)
-    {
-        var cancellationTokenSource = new CancellationTokenSource();
-
-        return new LongRunningPluginTask<T>(work(cancellationTokenSource), cancellationTokenSource);
-    }
+    public static LongRunningPluginTask<T> Start<T>(Func<CancellationToken, Task<T>> work)
+        => new(work(CancellationToken.None));
 }

@@ -5,5 +5,5 @@ namespace Caltevia.Empower.DataClient.Sync.Shared.Migration.Models;
 /// </summary>
 public class FeatureTreeVersionMapping
 {
-    public List<FeatureTreeVersionMappingElement> Mappings { get; set; } = new List<FeatureTreeVersionMappingElement>();
+    public List<FeatureTreeVersionMappingElement> Mappings { get; set; }
 }
