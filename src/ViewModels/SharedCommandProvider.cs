@@ -45,7 +45,7 @@ public class SharedCommandProvider
         SyncFromScratchCommand = Create(() => ClearSyncDirectory(true).DoNotAwait(_logWrapper));
         StartDiagnoseToolCommand = Create(StartDiagnoseTool);
         OpenConfigurationFolderCommand = Create(OpenConfigurationFolder);
-        LogsCommand = Create(() => OpenFolder(Path.Combine(_applicationInfo.GetApplicationDataPath(global: false), "Logs")));
+        LogsCommand = Create(() => OpenFolder(Path.Combine(_applicationInfo.GetApplicationDataPath(global: false), "Logs", "Sync")));
         OpenFailedUploadsFolderCommand = Create(() => OpenFolder(Path.Combine(_serviceConfiguration.ActiveServerSyncDirectory, "Data", "Upload", "Failed")));
         ExitApplicationCommand = Create(() => RaiseState(SyncState.RunningConfirmExitRequest));
         ConfirmExitCommand = Create(ConfirmExit);
@@ -74,7 +74,7 @@ public class SharedCommandProvider
     /// <summary>Opens the folder of RemoteServiceConfig.xml (the local application data folder when none was found).</summary>
     public ICommand OpenConfigurationFolderCommand { get; }
 
-    /// <summary>Opens the Logs folder.</summary>
+    /// <summary>Opens the folder of the program's log (Logs/Sync, where no migration removes it).</summary>
     public ICommand LogsCommand { get; }
 
     /// <summary>Opens Data/Upload/Failed of the active sync directory.</summary>

@@ -225,11 +225,14 @@ public sealed class MigrationTests : IDisposable
         Touch("x", AppData, "Logs", "old.log");
         Touch("x", AppData, "Logs", "keep.txt");
         Touch("x", AppData, "other.txt");
+        var config = new NLog.Config.XmlLoggingConfiguration(Path.Combine(AppContext.BaseDirectory, "NLogSync.config"));
+        var programLog = Touch("x", ((NLog.Targets.FileTarget)config.FindTargetByName("file")).FileName.Render(NLog.LogEventInfo.CreateNullEvent()));
 
         await Migrate(MigrationStage.Finalize);
 
         Assert.Equal(["Logs", "SyncVersion.txt", "other.txt"], Names(AppData));
-        Assert.Equal(["keep.txt"], Names(Path.Combine(AppData, "Logs")));
+        Assert.Equal(["Sync", "keep.txt"], Names(Path.Combine(AppData, "Logs")));
+        Assert.True(File.Exists(programLog));
     }
 
     [Fact]
