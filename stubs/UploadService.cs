@@ -1,7 +1,8 @@
 // Stand-in for the upload service, which uploads the elements saved into the active server's
-// upload folder. Instead it uploads nothing: every 5 seconds it reports each new folder under
-// <ActiveServerSyncDirectory>/Data/Upload (except Failed) as enqueued, started and finished, so the
-// tray shows the progress and then removes the folder.
+// upload folder. Instead it uploads nothing, as there is no server to upload to: every 5 seconds it
+// reports each new folder under <ActiveServerSyncDirectory>/Data/Upload (except Failed) as enqueued,
+// started and failed, and moves it to Data/Upload/Failed, so the tray shows its failed balloon and
+// warning and the saved element is kept.
 using System.IO.Abstractions;
 using caltevia.Common.Core.Logging;
 using Caltevia.Empower.DataClient.Shared.Contract;
@@ -10,7 +11,7 @@ using Caltevia.Empower.DataClient.Shared.EventHandlers;
 namespace Caltevia.Empower.DataClient.AccessContracts.Service;
 
 /// <summary>
-/// Reports the upload folders as uploaded without uploading them.
+/// Reports the upload folders as failed uploads and moves them to Data/Upload/Failed.
 /// </summary>
 public class UploadService : IUploadService, IDisposable
 {
@@ -39,7 +40,7 @@ public class UploadService : IUploadService, IDisposable
 
     public void StartUploadTimer()
     {
-        _logWrapper.Info("Upload service stand-in: nothing is uploaded; folders in Data/Upload are reported as uploaded.");
+        _logWrapper.Info("Upload service stand-in: nothing is uploaded; folders in Data/Upload are reported as failed and moved to Data/Upload/Failed.");
 
         lock (_timerLock)
         {
@@ -102,6 +103,23 @@ public class UploadService : IUploadService, IDisposable
         await Task.Delay(StepDelay);
         newPaths.ForEach(p => _raiseUploadEvents.RaiseUploadStarted(new UploadSyncStateEventArguments(p)));
         await Task.Delay(StepDelay);
-        newPaths.ForEach(p => _raiseUploadEvents.RaiseUploadFinished(new UploadSyncStateEventArguments(p)));
+        foreach (var path in newPaths)
+        {
+            MoveToFailed(path, _fileSystem.Path.Combine(uploadDirectory, "Failed"));
+            _raiseUploadEvents.RaiseUploadFailed(new UploadSyncStateEventArguments(path));
+        }
+    }
+
+    private void MoveToFailed(string path, string failedDirectory)
+    {
+        try
+        {
+            _fileSystem.Directory.CreateDirectory(failedDirectory);
+            _fileSystem.Directory.Move(path, _fileSystem.Path.Combine(failedDirectory, _fileSystem.Path.GetFileName(path)));
+        }
+        catch (Exception e)
+        {
+            _logWrapper.Error(e, "The failed upload {0} could not be moved to {1}.", path, failedDirectory);
+        }
     }
 }
