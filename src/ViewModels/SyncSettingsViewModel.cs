@@ -18,6 +18,8 @@ namespace Caltevia.Empower.DataClient.Sync.ViewModels;
 public class SyncSettingsViewModel : ViewModelBase
 {
     private readonly ILogWrapper _logWrapper;
+    private readonly IServiceConfiguration _serviceConfiguration;
+    private readonly IRaiseSyncStateEvents _raiseSyncStateEvents;
     private bool _areSecretFunctionsVisible;
     private bool _isLoggedOut;
 
@@ -29,6 +31,8 @@ public class SyncSettingsViewModel : ViewModelBase
         IRegisterSyncUiEvents registerSyncUiEvents, IAutoDiscovery autoDiscovery, bool isOnlineMode)
     {
         _logWrapper = logWrapper;
+        _serviceConfiguration = serviceConfiguration;
+        _raiseSyncStateEvents = raiseSyncStateEvents;
         ExitApplicationCommand = exitApplicationCommand;
         LogsCommand = logsCommand;
         SyncFromScratchCommand = syncFromScratchCommand;
@@ -48,7 +52,7 @@ public class SyncSettingsViewModel : ViewModelBase
     /// <summary>False in online mode, where there is no local cache to clear.</summary>
     public bool HasLocalCache { get; }
 
-    /// <summary>The configured servers; the active one is the default.</summary>
+    /// <summary>The configured servers; the active one is the default, and choosing another makes it the active one.</summary>
     public IReadOnlyList<ServerEndpointViewModel> ServerEndpoints { get; }
 
     public bool AreSecretFunctionsVisible
@@ -77,9 +81,11 @@ public class SyncSettingsViewModel : ViewModelBase
         try
         {
             var activeServerName = serviceConfiguration.GetActiveServerEndpoint()?.ServerName;
-            return serviceConfiguration.GetServerEndpoints(ConfigCacheMode.Local)
+            var entries = serviceConfiguration.GetServerEndpoints(ConfigCacheMode.Local)
                 .Select(e => new ServerEndpointViewModel(e, e.ServerName == activeServerName, webEndpointChecker, _logWrapper))
                 .ToList();
+            entries.ForEach(e => e.DefaultServerSet += OnDefaultServerSet);
+            return entries;
         }
         catch (Exception e)
         {
@@ -87,6 +93,37 @@ public class SyncSettingsViewModel : ViewModelBase
             return new List<ServerEndpointViewModel>();
         }
     }
+
+    /// <summary>
+    /// Makes the chosen server the active one, then syncs it. When the configuration cannot be written,
+    /// the failure is logged and the active server stays as it was.
+    /// </summary>
+    private void OnDefaultServerSet(object sender, EventArgs e)
+    {
+        var chosen = (ServerEndpointViewModel)sender;
+        try
+        {
+            _serviceConfiguration.SetActiveServer(chosen.ServerEndpoint.ServerName);
+        }
+        catch (Exception exception)
+        {
+            _logWrapper.Error(exception, "The server {0} could not be made the default.", chosen.ServerEndpoint.ServerName);
+            return;
+        }
+
+        foreach (var entry in ServerEndpoints)
+        {
+            entry.IsDefault = entry == chosen;
+        }
+
+        _raiseSyncStateEvents.RequestSync();
+        RequeryCommands();
+    }
+
+    /// <summary>
+    /// Kept apart because it touches WPF: IsDefault has no change notification, so the commands are requeried.
+    /// </summary>
+    private static void RequeryCommands() => CommandManager.InvalidateRequerySuggested();
 
     private void OnSyncStateChanged(object sender, ISyncStateChangeNotification notification)
     {

@@ -4,6 +4,7 @@ using caltevia.Common.Core.Helper;
 using caltevia.Common.Core.Logging;
 using caltevia.empower.DataClient.Common.Contracts;
 using caltevia.empower.DataClient.Common.Contracts.ServerConfiguration;
+using caltevia.empower.DataClient.Common.Info;
 using caltevia.empower.UI.Common.Branding;
 using Caltevia.Empower.DataClient.AccessContracts.LocalRepositories;
 using Caltevia.Empower.DataClient.LiteDBAccess.LocalRepositories;
@@ -12,6 +13,7 @@ using Caltevia.Empower.DataClient.Shared.Model.Settings;
 using Caltevia.Empower.DataClient.RESTAccess.Token;
 using Caltevia.Empower.DataClient.Shared.Contract;
 using Caltevia.Empower.DataClient.Shared.Enums;
+using Caltevia.Empower.DataClient.Shared.Implementation;
 using Caltevia.Empower.DataClient.Shared.SyncState;
 using Caltevia.Empower.DataClient.Sync.Events;
 using Caltevia.Empower.DataClient.Sync.Properties;
@@ -197,6 +199,28 @@ public class UiTests
     }
 
     [Fact]
+    public void ChoosingAnotherServerMakesItTheActiveOneAndSyncs()
+    {
+        using var root = new TestDataRoot();
+        var file = Path.Combine(root.Path, "empower", "RemoteServiceConfig.xml");
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, "<RemoteServiceConfig ActiveServer=\"A\"><ServerEndpoint Name=\"A\" Url=\"https://a.example.com/\" />" +
+            "<ServerEndpoint Name=\"B\" Url=\"https://b.example.com/\" /></RemoteServiceConfig>");
+        var configuration = new ServiceConfiguration(new ApplicationInfo(), new FileSystem(), new FakeLog());
+        var syncRequests = 0;
+        _stateEvents.SyncRequested += () => syncRequests++;
+        var settings = new SyncSettingsViewModel(null, null, null, null, null, configuration, new FakeChecker(null), null,
+            new FakeLog(), _stateEvents, _stateEvents, _uiEvents, null, false);
+        var (a, b) = (settings.ServerEndpoints[0], settings.ServerEndpoints[1]);
+
+        b.SetDefaultServerCommand.Execute(null);
+
+        Assert.Contains("ActiveServer=\"B\"", File.ReadAllText(file));
+        Assert.Equal("B", configuration.GetActiveServerEndpoint().ServerName);
+        Assert.Equal((false, true, 1), (a.IsDefault, b.IsDefault, syncRequests));
+    }
+
+    [Fact]
     public async Task BrandingColourComesFromTheSettingsOrTheDefault()
     {
         using var root = new TestDataRoot();
@@ -266,6 +290,7 @@ public class UiTests
         public string WebBrowserCoreCacheDirectory => null;
         public IServerEndpoint GetActiveServerEndpoint(ConfigCacheMode cacheMode = ConfigCacheMode.Local) => new FakeEndpoint("Server");
         public IEnumerable<IServerEndpoint> GetServerEndpoints(ConfigCacheMode cacheMode) => new[] { GetActiveServerEndpoint() };
+        public void SetActiveServer(string serverName) => throw new NotSupportedException();
     }
 
     private sealed class FakeApplicationInfo : IApplicationInfo

@@ -29,4 +29,10 @@ public interface IServiceConfiguration
     IServerEndpoint GetActiveServerEndpoint(ConfigCacheMode cacheMode = ConfigCacheMode.Local);
 
     IEnumerable<IServerEndpoint> GetServerEndpoints(ConfigCacheMode cacheMode);
+
+    /// <summary>
+    /// Makes the named server the active one in the configuration file that was read. Throws when the file
+    /// cannot be read or written; the active server then stays as it was.
+    /// </summary>
+    void SetActiveServer(string serverName);
 }

@@ -94,6 +94,29 @@ public class ServiceConfiguration : IServiceConfiguration, IServiceConfiguration
         }
     }
 
+    /// <summary>
+    /// Writes the ActiveServer attribute and leaves the rest of the file as it is, then drops the cached content.
+    /// </summary>
+    public void SetActiveServer(string serverName)
+    {
+        lock (_lock)
+        {
+            var file = (_configurationFile ??= FindConfigurationFile()) ?? throw new FileNotFoundException("No service configuration was found.", ConfigurationFileName);
+            XDocument document;
+            using (var stream = _fileSystem.File.OpenRead(file))
+            {
+                document = XDocument.Load(stream, LoadOptions.PreserveWhitespace);
+            }
+
+            document.Root.SetAttributeValue("ActiveServer", serverName);
+            using var buffer = new MemoryStream();
+            document.Save(buffer, SaveOptions.DisableFormatting);
+            _fileSystem.File.WriteAllBytes(file, buffer.ToArray());
+            _endpoints = null;
+            _activeServerName = null;
+        }
+    }
+
     public void InvalidateConfigurationFileDirectory()
     {
         lock (_lock)
