@@ -1,6 +1,8 @@
 using Autofac;
 using H.NotifyIcon;
+using Caltevia.Empower.DataClient.Shared;
 using Caltevia.Empower.DataClient.Sync.IoC;
+using Caltevia.Empower.DataClient.Sync.Shared.Activation;
 using System;
 using System.Windows;
 using System.Windows.Threading;

@@ -15,7 +15,7 @@ namespace Caltevia.Empower.DataClient.RESTAccess.Token.Handlers;
 /// </summary>
 public class AzureLoginRequestHandler : ILoginRequestHandler
 {
-    private const string CallbackUrl = "http://127.0.0.1/signin-callback";
+    private const string CALLBACK_URL = "http://127.0.0.1/signin-callback";
 
     private readonly IBrowser _browser;
     private readonly IServiceConfiguration _serviceConfiguration;
@@ -37,7 +37,7 @@ public class AzureLoginRequestHandler : ILoginRequestHandler
         }
 
         _logWrapper.Info("Login request stand-in: opening the login window at {0}.", url);
-        var result = await _browser.InvokeAsync(new BrowserOptions(url, CallbackUrl), CancellationToken.None);
+        var result = await _browser.InvokeAsync(new BrowserOptions(url, CALLBACK_URL), CancellationToken.None);
 
         return result.ResultType == BrowserResultType.Success;
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.IO.Abstractions;
 using System.Linq;
@@ -14,8 +15,10 @@ using caltevia.Common.Core;
 using caltevia.Common.Core.Async;
 using caltevia.Common.Core.Helper;
 using caltevia.Common.Core.Logging;
+using caltevia.empower.DataClient.AccessContracts;
 using caltevia.empower.DataClient.AccessContracts.Dispatchers;
 using caltevia.empower.DataClient.AccessContracts.Service;
+using caltevia.empower.DataClient.Common;
 using caltevia.empower.DataClient.Common.Contracts;
 using Caltevia.Empower.DataClient.RESTAccess.AutoDiscovery;
 using Caltevia.Empower.DataClient.RESTAccess.SyncQueuing;

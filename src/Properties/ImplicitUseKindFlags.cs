@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics.CodeAnalysis;
 
 namespace Caltevia.Empower.DataClient.Sync.Properties;
 

@@ -1,4 +1,5 @@
 #nullable enable
+using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
 using Caltevia.Empower.DataClient.Sync.Properties;
 

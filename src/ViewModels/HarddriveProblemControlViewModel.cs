@@ -1,5 +1,6 @@
 #nullable enable
 using System.Windows.Input;
+using caltevia.empower.DataClient.Common.Contracts;
 using Caltevia.Empower.DataClient.Sync.Properties;
 
 namespace Caltevia.Empower.DataClient.Sync.ViewModels;

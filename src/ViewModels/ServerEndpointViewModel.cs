@@ -1,6 +1,7 @@
 using caltevia.Common.Core.Logging;
 using caltevia.Common.Wpf.Mvvm.Commands;
 using caltevia.Common.Wpf.Mvvm.ViewModels.Base;
+using Caltevia.Empower.DataClient.AccessContracts;
 using caltevia.empower.DataClient.Common.Contracts.ServerConfiguration;
 using System.Threading.Tasks;
 using System.Windows.Input;

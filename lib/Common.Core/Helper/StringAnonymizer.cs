@@ -5,7 +5,7 @@ namespace caltevia.Common.Core.Helper;
 /// </summary>
 public class StringAnonymizer : IStringAnonymizer
 {
-    private const string Placeholder = "<user>";
+    private const string PLACEHOLDER = "<user>";
 
     public string TryAnonymizePathOrUrl(string pathOrUrl)
     {
@@ -14,6 +14,6 @@ public class StringAnonymizer : IStringAnonymizer
             return pathOrUrl;
         }
 
-        return pathOrUrl.Replace(Environment.UserName, Placeholder, StringComparison.OrdinalIgnoreCase);
+        return pathOrUrl.Replace(Environment.UserName, PLACEHOLDER, StringComparison.OrdinalIgnoreCase);
     }
 }

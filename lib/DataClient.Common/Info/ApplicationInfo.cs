@@ -7,7 +7,7 @@ namespace caltevia.empower.DataClient.Common.Info;
 /// </summary>
 public class ApplicationInfo : IApplicationInfo
 {
-    private const string ApplicationFolderName = "empower";
+    private const string APPLICATION_FOLDER_NAME = "empower";
 
     /// <summary>
     /// The sync program always keeps the library in a local cache.
@@ -27,5 +27,5 @@ public class ApplicationInfo : IApplicationInfo
     /// <summary>
     /// The base folder plus "empower", where the data path migrations move the old data.
     /// </summary>
-    public string GetApplicationDataPath(bool global) => Path.Combine(GetBaseApplicationDataPath(global), ApplicationFolderName);
+    public string GetApplicationDataPath(bool global) => Path.Combine(GetBaseApplicationDataPath(global), APPLICATION_FOLDER_NAME);
 }

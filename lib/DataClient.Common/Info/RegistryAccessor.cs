@@ -10,9 +10,9 @@ namespace caltevia.empower.DataClient.Common.Info;
 /// </summary>
 public class RegistryAccessor : IRegistryAccessor
 {
-    private const string SyncKeyPath = @"Software\empower\Sync";
-    private const string LastSyncDateValueName = "LastSyncDate";
-    private const string DisableSingleSignOnValueName = "DisableSingleSignOnUsingOSPrimaryAccount";
+    private const string SYNC_KEY_PATH = @"Software\empower\Sync";
+    private const string LAST_SYNC_DATE_VALUE_NAME = "LastSyncDate";
+    private const string DISABLE_SINGLE_SIGN_ON_VALUE_NAME = "DisableSingleSignOnUsingOSPrimaryAccount";
 
     /// <summary>
     /// HKCU\Software\empower\Sync\&lt;serverName&gt;, string value LastSyncDate: a UTC time in ISO 8601 form.
@@ -25,8 +25,8 @@ public class RegistryAccessor : IRegistryAccessor
             return null;
         }
 
-        using var key = Registry.CurrentUser.OpenSubKey($@"{SyncKeyPath}\{serverName}");
-        var value = key?.GetValue(LastSyncDateValueName) as string;
+        using var key = Registry.CurrentUser.OpenSubKey($@"{SYNC_KEY_PATH}\{serverName}");
+        var value = key?.GetValue(LAST_SYNC_DATE_VALUE_NAME) as string;
 
         return DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var date)
             ? date
@@ -46,8 +46,8 @@ public class RegistryAccessor : IRegistryAccessor
 
         foreach (var root in new[] { Registry.LocalMachine, Registry.CurrentUser })
         {
-            using var key = root.OpenSubKey(SyncKeyPath);
-            if (key?.GetValue(DisableSingleSignOnValueName) is int value && value != 0)
+            using var key = root.OpenSubKey(SYNC_KEY_PATH);
+            if (key?.GetValue(DISABLE_SINGLE_SIGN_ON_VALUE_NAME) is int value && value != 0)
             {
                 return true;
             }

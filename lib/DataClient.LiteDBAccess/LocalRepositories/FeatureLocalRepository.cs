@@ -10,7 +10,7 @@ namespace Caltevia.Empower.DataClient.LiteDBAccess.LocalRepositories;
 /// </summary>
 public class FeatureLocalRepository : LiteDbRepositoryBase, IFeatureLocalRepository
 {
-    private const string CollectionName = "Feature";
+    private const string COLLECTION_NAME = "Feature";
 
     public FeatureLocalRepository(DbFileProviderType type, Func<DbFileProviderType, IDbFileProvider> createDbFileProvider)
         : base(type, createDbFileProvider)
@@ -18,11 +18,11 @@ public class FeatureLocalRepository : LiteDbRepositoryBase, IFeatureLocalReposit
     }
 
     public Task<List<Feature>> GetAllFeatures() =>
-        Task.FromResult(Read(db => db.GetCollection<Feature>(CollectionName).FindAll().ToList(), new List<Feature>()));
+        Task.FromResult(Read(db => db.GetCollection<Feature>(COLLECTION_NAME).FindAll().ToList(), new List<Feature>()));
 
     public Task RemoveCache()
     {
-        Read(db => db.DropCollection(CollectionName), false);
+        Read(db => db.DropCollection(COLLECTION_NAME), false);
 
         return Task.CompletedTask;
     }

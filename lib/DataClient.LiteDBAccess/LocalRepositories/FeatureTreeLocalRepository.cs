@@ -12,8 +12,8 @@ namespace Caltevia.Empower.DataClient.LiteDBAccess.LocalRepositories;
 /// </summary>
 public class FeatureTreeLocalRepository : LiteDbRepositoryBase, IFeatureTreeLocalRepository
 {
-    private const string CollectionName = "FeatureTree";
-    private const string ElementsField = "Elements";
+    private const string COLLECTION_NAME = "FeatureTree";
+    private const string ELEMENTS_FIELD = "Elements";
 
     public FeatureTreeLocalRepository(DbFileProviderType type, Func<DbFileProviderType, IDbFileProvider> createDbFileProvider)
         : base(type, createDbFileProvider)
@@ -23,7 +23,7 @@ public class FeatureTreeLocalRepository : LiteDbRepositoryBase, IFeatureTreeLoca
     public Task CreateOrUpdateFeatureCache(IEnumerable<FeatureTreeElement> featureTreeElements, int featureTreeVersion)
     {
         var elements = new BsonArray(featureTreeElements.Select(e => BsonMapper.Global.ToDocument(e)));
-        Write(db => db.GetCollection(CollectionName).Upsert(new BsonDocument { ["_id"] = featureTreeVersion, [ElementsField] = elements }));
+        Write(db => db.GetCollection(COLLECTION_NAME).Upsert(new BsonDocument { ["_id"] = featureTreeVersion, [ELEMENTS_FIELD] = elements }));
 
         return Task.CompletedTask;
     }
@@ -31,7 +31,7 @@ public class FeatureTreeLocalRepository : LiteDbRepositoryBase, IFeatureTreeLoca
     public Task<IEnumerable<FeatureTreeElement>> GetAllFeatures(int featureTreeVersion, FeatureFilterOptions filterOptions)
     {
         var elements = Read(
-            db => db.GetCollection(CollectionName).FindById(featureTreeVersion)?[ElementsField].AsArray
+            db => db.GetCollection(COLLECTION_NAME).FindById(featureTreeVersion)?[ELEMENTS_FIELD].AsArray
                 .Select(e => BsonMapper.Global.ToObject<FeatureTreeElement>(e.AsDocument))
                 .ToList(),
             null);
@@ -40,5 +40,5 @@ public class FeatureTreeLocalRepository : LiteDbRepositoryBase, IFeatureTreeLoca
     }
 
     public Task<int> GetMaxFeatureTreeVersion() =>
-        Task.FromResult(Read(db => db.GetCollection(CollectionName).FindAll().Select(d => d["_id"].AsInt32).DefaultIfEmpty(0).Max(), 0));
+        Task.FromResult(Read(db => db.GetCollection(COLLECTION_NAME).FindAll().Select(d => d["_id"].AsInt32).DefaultIfEmpty(0).Max(), 0));
 }

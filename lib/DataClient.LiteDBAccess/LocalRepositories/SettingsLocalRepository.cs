@@ -11,7 +11,7 @@ namespace Caltevia.Empower.DataClient.LiteDBAccess.LocalRepositories;
 /// </summary>
 public class SettingsLocalRepository : LiteDbRepositoryBase, ISettingsLocalRepository
 {
-    private const string CollectionName = "Setting";
+    private const string COLLECTION_NAME = "Setting";
 
     public SettingsLocalRepository(DbFileProviderType type, Func<DbFileProviderType, IDbFileProvider> createDbFileProvider)
         : base(type, createDbFileProvider)
@@ -32,7 +32,7 @@ public class SettingsLocalRepository : LiteDbRepositoryBase, ISettingsLocalRepos
     {
         Write(db =>
         {
-            var collection = db.GetCollection(CollectionName);
+            var collection = db.GetCollection(COLLECTION_NAME);
             foreach (var setting in settings)
             {
                 collection.Upsert(new BsonDocument { ["_id"] = setting.Name, ["Value"] = setting.Value });
@@ -44,13 +44,13 @@ public class SettingsLocalRepository : LiteDbRepositoryBase, ISettingsLocalRepos
 
     public Task Clear()
     {
-        Read(db => db.DropCollection(CollectionName), false);
+        Read(db => db.DropCollection(COLLECTION_NAME), false);
 
         return Task.CompletedTask;
     }
 
     private static IEnumerable<Setting> Find(LiteDatabase db, Func<Setting, bool> predicate) =>
-        db.GetCollection(CollectionName).FindAll()
+        db.GetCollection(COLLECTION_NAME).FindAll()
             .Select(d => new Setting { Name = d["_id"].AsString, Value = d["Value"].AsString })
             .Where(predicate)
             .ToList();

@@ -9,8 +9,8 @@ namespace Caltevia.Empower.DataClient.LiteDBAccess.Provider;
 /// </summary>
 public class FavoriteLiteDbProvider : LiteDbRepositoryBase, IFavoriteLiteDbProvider
 {
-    private const string CollectionName = "Favorite";
-    private const string OldPresentationFavorite = "$.PresentationElementId != null";
+    private const string COLLECTION_NAME = "Favorite";
+    private const string OLD_PRESENTATION_FAVORITE = "$.PresentationElementId != null";
 
     public FavoriteLiteDbProvider(DbFileProviderType type, Func<DbFileProviderType, IDbFileProvider> createDbFileProvider)
         : base(type, createDbFileProvider)
@@ -18,8 +18,8 @@ public class FavoriteLiteDbProvider : LiteDbRepositoryBase, IFavoriteLiteDbProvi
     }
 
     public bool ExistsOldPresentationFavorites() =>
-        Read(db => db.GetCollection(CollectionName).Exists(OldPresentationFavorite), false);
+        Read(db => db.GetCollection(COLLECTION_NAME).Exists(OLD_PRESENTATION_FAVORITE), false);
 
     public void CleanUpOldPresentationFavorites() =>
-        Read(db => db.GetCollection(CollectionName).DeleteMany(OldPresentationFavorite), 0);
+        Read(db => db.GetCollection(COLLECTION_NAME).DeleteMany(OLD_PRESENTATION_FAVORITE), 0);
 }

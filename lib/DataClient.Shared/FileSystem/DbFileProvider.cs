@@ -10,8 +10,8 @@ namespace Caltevia.Empower.DataClient.Shared.FileSystem;
 /// </summary>
 public class DbFileProvider : IDbFileProvider
 {
-    private const string DbFileName = "empower.db";
-    private const string BackupDbFileName = "empower-backup.db";
+    private const string DB_FILE_NAME = "empower.db";
+    private const string BACKUP_DB_FILE_NAME = "empower-backup.db";
 
     private readonly DbFileProviderType _type;
     private readonly IServiceConfiguration _serviceConfiguration;
@@ -35,7 +35,7 @@ public class DbFileProvider : IDbFileProvider
             return null;
         }
 
-        return _fileSystem.Path.Combine(directory, _type == DbFileProviderType.Backup ? BackupDbFileName : DbFileName);
+        return _fileSystem.Path.Combine(directory, _type == DbFileProviderType.Backup ? BACKUP_DB_FILE_NAME : DB_FILE_NAME);
     }
 
     public void DeleteFile()

@@ -8,7 +8,7 @@ namespace Caltevia.Empower.DataClient.Shared.Implementation;
 /// </summary>
 public class FirstMetadataSyncFinishedService : IFirstMetadataSyncFinishedService
 {
-    private const string FlagFileName = "FirstMetadataSyncFinished.flag";
+    private const string FLAG_FILE_NAME = "FirstMetadataSyncFinished.flag";
 
     private readonly IApplicationInfo _applicationInfo;
     private readonly IFileSystem _fileSystem;
@@ -19,7 +19,7 @@ public class FirstMetadataSyncFinishedService : IFirstMetadataSyncFinishedServic
         _fileSystem = fileSystem;
     }
 
-    private string FlagFilePath => _fileSystem.Path.Combine(_applicationInfo.GetApplicationDataPath(false), FlagFileName);
+    private string FlagFilePath => _fileSystem.Path.Combine(_applicationInfo.GetApplicationDataPath(false), FLAG_FILE_NAME);
 
     public Task<bool> GetIsFirstMetadataSyncFinished() => Task.FromResult(_fileSystem.File.Exists(FlagFilePath));
 

@@ -10,7 +10,7 @@ namespace Caltevia.Empower.DataClient.Shared.Implementation;
 /// </summary>
 public class LastKnownManifestManager : ILastKnownManifestManager
 {
-    private const string FileName = "LastKnownManifest.json";
+    private const string FILE_NAME = "LastKnownManifest.json";
 
     private readonly IApplicationInfo _applicationInfo;
     private readonly IFileSystem _fileSystem;
@@ -21,7 +21,7 @@ public class LastKnownManifestManager : ILastKnownManifestManager
         _fileSystem = fileSystem;
     }
 
-    private string FilePath => _fileSystem.Path.Combine(_applicationInfo.GetApplicationDataPath(false), FileName);
+    private string FilePath => _fileSystem.Path.Combine(_applicationInfo.GetApplicationDataPath(false), FILE_NAME);
 
     public ProductManifestConfiguration GetLastKnownProductManifestConfiguration()
     {

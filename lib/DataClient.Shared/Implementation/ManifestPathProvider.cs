@@ -8,7 +8,7 @@ namespace Caltevia.Empower.DataClient.Shared.Implementation;
 /// </summary>
 public class ManifestPathProvider : IManifestPathProvider
 {
-    private const string ManifestFolderName = "manifests";
+    private const string MANIFEST_FOLDER_NAME = "manifests";
 
     private readonly IApplicationInfo _applicationInfo;
 
@@ -19,7 +19,7 @@ public class ManifestPathProvider : IManifestPathProvider
 
     public IEnumerable<string> GetPossibleManifestDirectories()
     {
-        yield return Path.Combine(_applicationInfo.GetApplicationDataPath(false), ManifestFolderName);
-        yield return Path.Combine(_applicationInfo.GetApplicationDataPath(true), ManifestFolderName);
+        yield return Path.Combine(_applicationInfo.GetApplicationDataPath(false), MANIFEST_FOLDER_NAME);
+        yield return Path.Combine(_applicationInfo.GetApplicationDataPath(true), MANIFEST_FOLDER_NAME);
     }
 }

@@ -22,7 +22,7 @@ namespace Caltevia.Empower.DataClient.Shared.Implementation;
 /// </summary>
 public class ServiceConfiguration : IServiceConfiguration, IServiceConfigurationInvalidator
 {
-    private const string ConfigurationFileName = "RemoteServiceConfig.xml";
+    private const string CONFIGURATION_FILE_NAME = "RemoteServiceConfig.xml";
 
     private readonly IApplicationInfo _applicationInfo;
     private readonly IFileSystem _fileSystem;
@@ -101,7 +101,7 @@ public class ServiceConfiguration : IServiceConfiguration, IServiceConfiguration
     {
         lock (_lock)
         {
-            var file = (_configurationFile ??= FindConfigurationFile()) ?? throw new FileNotFoundException("No service configuration was found.", ConfigurationFileName);
+            var file = (_configurationFile ??= FindConfigurationFile()) ?? throw new FileNotFoundException("No service configuration was found.", CONFIGURATION_FILE_NAME);
             XDocument document;
             using (var stream = _fileSystem.File.OpenRead(file))
             {
@@ -131,7 +131,7 @@ public class ServiceConfiguration : IServiceConfiguration, IServiceConfiguration
     {
         foreach (var global in new[] { false, true })
         {
-            var path = _fileSystem.Path.Combine(_applicationInfo.GetApplicationDataPath(global), ConfigurationFileName);
+            var path = _fileSystem.Path.Combine(_applicationInfo.GetApplicationDataPath(global), CONFIGURATION_FILE_NAME);
             if (_fileSystem.File.Exists(path))
             {
                 return path;

@@ -10,8 +10,8 @@ namespace Caltevia.Empower.DataClient.Shared.Implementation;
 /// </summary>
 public class SyncVersionProvider : ISyncVersionProvider
 {
-    private const string VersionFileName = "SyncVersion.txt";
-    private const string SyncRequiredFileName = "SyncRequired.flag";
+    private const string VERSION_FILE_NAME = "SyncVersion.txt";
+    private const string SYNC_REQUIRED_FILE_NAME = "SyncRequired.flag";
 
     private readonly IApplicationInfo _applicationInfo;
     private readonly IFileSystem _fileSystem;
@@ -22,30 +22,30 @@ public class SyncVersionProvider : ISyncVersionProvider
         _fileSystem = fileSystem;
     }
 
-    public bool GetIsSyncRequired() => _fileSystem.File.Exists(GetPath(SyncRequiredFileName));
+    public bool GetIsSyncRequired() => _fileSystem.File.Exists(GetPath(SYNC_REQUIRED_FILE_NAME));
 
     public void SetIsSyncRequired(bool syncRequired)
     {
         if (syncRequired)
         {
-            Write(SyncRequiredFileName, string.Empty);
+            Write(SYNC_REQUIRED_FILE_NAME, string.Empty);
         }
         else if (GetIsSyncRequired())
         {
-            _fileSystem.File.Delete(GetPath(SyncRequiredFileName));
+            _fileSystem.File.Delete(GetPath(SYNC_REQUIRED_FILE_NAME));
         }
     }
 
     public Version GetLastSyncVersion()
     {
-        var path = GetPath(VersionFileName);
+        var path = GetPath(VERSION_FILE_NAME);
 
         return _fileSystem.File.Exists(path) && Version.TryParse(_fileSystem.File.ReadAllText(path).Trim(), out var version)
             ? version
             : null;
     }
 
-    public void SetLastSyncVersion(Version version) => Write(VersionFileName, version.ToString());
+    public void SetLastSyncVersion(Version version) => Write(VERSION_FILE_NAME, version.ToString());
 
     private void Write(string fileName, string text)
     {

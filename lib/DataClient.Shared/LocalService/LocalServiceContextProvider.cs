@@ -13,7 +13,7 @@ namespace Caltevia.Empower.DataClient.Shared.LocalService;
 /// </summary>
 public class LocalServiceContextProvider : ILocalServiceContextProvider
 {
-    private const string ConfigFileName = "LocalServiceConfig.json";
+    private const string CONFIG_FILE_NAME = "LocalServiceConfig.json";
 
     private readonly IServiceConfiguration _serviceConfiguration;
 
@@ -52,6 +52,6 @@ public class LocalServiceContextProvider : ILocalServiceContextProvider
         // ConfigurationFileDirectory is the full path of RemoteServiceConfig.xml itself.
         var directory = Path.GetDirectoryName(_serviceConfiguration.ConfigurationFileDirectory);
 
-        return JsonDocument.Parse(File.ReadAllText(Path.Combine(directory, ConfigFileName)));
+        return JsonDocument.Parse(File.ReadAllText(Path.Combine(directory, CONFIG_FILE_NAME)));
     }
 }

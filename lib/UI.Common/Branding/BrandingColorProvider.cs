@@ -10,8 +10,8 @@ namespace caltevia.empower.UI.Common.Branding;
 /// </summary>
 public class BrandingColorProvider : IBrandingColorProvider
 {
-    private const string BrandingColorKey = "client.core.BrandingColor";
-    private const string DefaultBrandingColor = "#FF8C00";
+    private const string BRANDING_COLOR_KEY = "client.core.BrandingColor";
+    private const string DEFAULT_BRANDING_COLOR = "#FF8C00";
 
     private readonly Func<DbFileProviderType, ISettingsLocalRepository> _createSettingsRepository;
 
@@ -23,9 +23,9 @@ public class BrandingColorProvider : IBrandingColorProvider
     public async Task<string> GetBrandingColorString()
     {
         var settings = await _createSettingsRepository(DbFileProviderType.Primary).GetAllSettings();
-        var color = settings.GetSettingValue<string>(BrandingColorKey);
-        return string.IsNullOrWhiteSpace(color) ? DefaultBrandingColor : color.Trim();
+        var color = settings.GetSettingValue<string>(BRANDING_COLOR_KEY);
+        return string.IsNullOrWhiteSpace(color) ? DEFAULT_BRANDING_COLOR : color.Trim();
     }
 
-    public Task<string> GetDefaultBrandingColorString() => Task.FromResult(DefaultBrandingColor);
+    public Task<string> GetDefaultBrandingColorString() => Task.FromResult(DEFAULT_BRANDING_COLOR);
 }

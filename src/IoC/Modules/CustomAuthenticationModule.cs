@@ -1,8 +1,10 @@
 using Autofac;
 using Caltevia.Empower.DataClient.RESTAccess.Token;
+using Caltevia.Empower.DataClient.Sync.Plugin;
 using Caltevia.Empower.DataClient.Sync.Shared.Plugin;
 using Caltevia.Empower.DataClient.Sync.Token;
 
+using caltevia.empower.DataClient.Plugins.Contracts.Services;
 namespace Caltevia.Empower.DataClient.Sync.IoC.Modules;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using LiteDB;
 using Caltevia.Empower.DataClient.Shared.Enums;
 using Caltevia.Empower.DataClient.Shared.FileSystem;
+using Caltevia.Empower.DataClient.Shared.Model;
 using Caltevia.Empower.DataClient.Shared.Model.Library;
 using Caltevia.Empower.DataClient.Sync.Shared.Migration;
 using Caltevia.Empower.DataClient.Sync.Shared.Migration.Contracts;
