@@ -95,7 +95,8 @@ public class ServiceConfiguration : IServiceConfiguration, IServiceConfiguration
     }
 
     /// <summary>
-    /// Writes the ActiveServer attribute and leaves the rest of the file as it is, then drops the cached content.
+    /// Writes the ActiveServer attribute, keeping the rest of the content (an XML declaration is always written), then
+    /// drops the cached content.
     /// </summary>
     public void SetActiveServer(string serverName)
     {
