@@ -98,6 +98,7 @@ namespace Caltevia.Empower.DataClient.Sync
         public void Configure(IApplicationBuilder app)
         {
             app.UseRouting();
+            app.UseAuthentication();
             app.UseAuthorization(); //Authorization needs to be called after UseRouting() but before UseEndpoints()
             app.UseEndpoints(routes =>
             {

@@ -421,11 +421,22 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                                             json = sr.ReadToEnd();
                                         }
 
-                                        var metaData = JsonConvert.DeserializeObject<UploadFileMetadata>(json);
-                                        vm.Name = metaData.ElementName;
-                                        // FirstOrDefault gives null for an empty TypeNames list,
-                                        // so TypeString can be null.
-                                        vm.TypeString = metaData.TypeNames.FirstOrDefault();
+                                        // Unreadable metadata gets the placeholder names, so the
+                                        // rest of the batch is still listed and published.
+                                        try
+                                        {
+                                            var metaData = JsonConvert.DeserializeObject<UploadFileMetadata>(json);
+                                            vm.Name = metaData.ElementName;
+                                            // FirstOrDefault gives null for an empty TypeNames list,
+                                            // so TypeString can be null.
+                                            vm.TypeString = metaData.TypeNames.FirstOrDefault();
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            _logWrapper.Error(ex);
+                                            vm.Name = "Unknown File";
+                                            vm.TypeString = "Unknown Type";
+                                        }
                                     }
                                     else
                                     {
@@ -522,8 +533,9 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                                     vm.IsUploading = true;
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                _logWrapper.Error(ex);
                             }
                         }));
             }
@@ -576,9 +588,6 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                 // below.
                 await _enqueueCompletionSource.Task;
 
-                // Runs on whichever thread resumes after the await, not necessarily the UI thread.
-                var vmToRemove = _saveProgressControlViewModel.Value.ItemsToUpload.FirstOrDefault(c => c.Path == arguments.Path);
-
                 await _dispatcher.BeginInvoke(
                     DispatcherPriority.Background,
                     new Action(
@@ -587,6 +596,8 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                             try
                             {
                                 _logWrapper.Trace("BeginInvoke entered");
+                                // Looked up on the UI thread, which alone changes the list.
+                                var vmToRemove = _saveProgressControlViewModel.Value.ItemsToUpload.FirstOrDefault(c => c.Path == arguments.Path);
                                 // Unknown paths get no balloon and their upload folder is not
                                 // deleted.
                                 if (vmToRemove == null)

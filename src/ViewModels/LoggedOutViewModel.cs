@@ -1,9 +1,10 @@
 #nullable enable
 using System.Windows.Input;
+using Caltevia.Empower.DataClient.Sync.Properties;
 
 namespace Caltevia.Empower.DataClient.Sync.ViewModels;
 /// <summary>
-/// Title has no setter and is never assigned, so it stays null.
+/// Shown after signing out; its sync from scratch signs in again, hence the sign-in title.
 /// </summary>
 public class LoggedOutViewModel : HostedControlBaseViewModel
 {
@@ -11,6 +12,6 @@ public class LoggedOutViewModel : HostedControlBaseViewModel
     {
         SyncFromScratchCommand = syncFromScratchCommand;
     }
-    public override string Title { get; }
+    public override string Title => SyncResources.Sync_Login_Title;
     public ICommand SyncFromScratchCommand { get; }
 }

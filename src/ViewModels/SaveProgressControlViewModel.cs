@@ -54,15 +54,18 @@ public class SaveProgressControlViewModel : HostedControlBaseViewModel
     {
         try
         {
-            // One item and zero items both show the singular text, so an emptied list does not
-            // return to "nothing to save".
+            // An emptied list returns to "nothing to save".
             if (ItemsToUpload.Count > 1)
             {
                 NoOfFilesToUploadText = string.Format(SyncResources.Sync_SavingElements, ItemsToUpload.Count);
             }
-            else
+            else if (ItemsToUpload.Count == 1)
             {
                 NoOfFilesToUploadText = SyncResources.Sync_SavingElement;
+            }
+            else
+            {
+                NoOfFilesToUploadText = SyncResources.Sync_NothingToSave;
             }
         }
         catch (Exception ex)

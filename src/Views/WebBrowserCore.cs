@@ -78,7 +78,9 @@ namespace Caltevia.Empower.DataClient.Sync.Views
                 _window.Activate();
                 _window.Topmost = false;
 
-                _webBrowser.Source = new Uri(startUrl);
+                // Set once Window_Loaded has initialized the browser with its own environment; set
+                // before that, it would initialize the browser with default options.
+                _webBrowser.CoreWebView2InitializationCompleted += (sender, args) => ((WebView2)sender).Source = new Uri(startUrl);
 
                 // Released either by reaching an end URL or by the window's Closed handler.
                 await _semaphoreSignal.WaitAsync();

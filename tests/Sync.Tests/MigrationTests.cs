@@ -142,9 +142,11 @@ public sealed class MigrationTests : IDisposable
         Touch("new", SyncDir, "keep.txt");
         Touch("old", Vendor, "LocalServiceConfig.json");
         Touch("old", Vendor, "data", "srv", "moved.txt");
+        Touch("top", Vendor, "data", "top.txt");
 
         await Migrate(MigrationStage.Inital);
 
+        Assert.Equal("top", File.ReadAllText(Path.Combine(AppData, "data", "top.txt")));
         Assert.Equal("new", File.ReadAllText(Path.Combine(AppData, "LocalServiceConfig.json")));
         Assert.Equal("old", File.ReadAllText(Path.Combine(AppData, "LocalServiceConfig.json.bck")));
         Assert.Equal(["keep.txt"], Names(SyncDir));
@@ -230,7 +232,7 @@ public sealed class MigrationTests : IDisposable
 
         await Migrate(MigrationStage.Finalize);
 
-        Assert.Equal(["Logs", "SyncVersion.txt", "other.txt"], Names(AppData));
+        Assert.Equal(["LastKnownManifest.json", "Logs", "SyncVersion.txt", "other.txt"], Names(AppData));
         Assert.Equal(["Sync", "keep.txt"], Names(Path.Combine(AppData, "Logs")));
         Assert.True(File.Exists(programLog));
     }
@@ -261,6 +263,13 @@ public sealed class MigrationTests : IDisposable
                 ["_id"] = id, ["FolderId"] = folder, ["BinarySet"] = new BsonDocument { ["_id"] = binary }, ["ThumbnailId"] = BsonValue.Null
             });
             db.GetCollection("LanguageGroup").Insert(new BsonDocument { ["_id"] = 1, ["ElementIds"] = new BsonArray(new BsonValue(element)) });
+        }
+
+        // An earlier run failed after dropping a collection: its backup holds the untouched file.
+        File.Copy(Path.Combine(SyncDir, "empower.db"), Path.Combine(SyncDir, "empower-backup.db"));
+        using (var db = OpenDb())
+        {
+            db.DropCollection("Element");
         }
 
         await Migrate(MigrationStage.Finalize);
@@ -309,6 +318,15 @@ public sealed class MigrationTests : IDisposable
         await Migrate(MigrationStage.Inital);
         await Migrate(MigrationStage.Finalize);
         Assert.False(Use(c => c.Resolve<ISyncVersionProvider>().GetIsSyncRequired()));
+
+        // Turned off on one start and on again on a later one: the kind is synced in full again.
+        foreach (var on in new[] { false, true })
+        {
+            Touch($"{{\"SyncEavData\": {on.ToString().ToLower()}}}", AppData, "manifests", "product.json");
+            await Migrate(MigrationStage.Inital);
+            await Migrate(MigrationStage.Finalize);
+            Assert.Equal(on, Use(c => c.Resolve<ISyncVersionProvider>().GetIsSyncRequired()));
+        }
     }
 
     [Fact]
@@ -321,13 +339,15 @@ public sealed class MigrationTests : IDisposable
         [
             new Setting { Name = "sync_intervall", Value = "30" },
             new Setting { Name = "SendFeedbackEmailAddress", Value = "a@example.com" },
+            new Setting { Name = "userprofiles.EnableProfileSearch", Value = "true" },
             new Setting { Name = "client.custom", Value = "x" }
         ]);
 
         await Migrate(MigrationStage.Finalize);
 
         var renamed = (await settings.GetAllSettings()).ToDictionary(s => s.Name, s => s.Value);
-        Assert.Equal(3, renamed.Count);
+        Assert.Equal(4, renamed.Count);
+        Assert.Equal("true", renamed["client.shared.EAV.EnableProfileSearch"]);
         Assert.Equal("30", renamed["sync.core.SyncInterval"]);
         Assert.Equal("a@example.com", renamed["client.shared.SendFeedbackEmailAddress"]);
         Assert.Equal("x", renamed["client.custom"]);
@@ -361,6 +381,18 @@ public sealed class MigrationTests : IDisposable
         Assert.All(elements, e => Assert.Equal(["docs", "mails", "sheets", "slides"], e.ProductIds));
         Assert.Empty(await container.Instance.Resolve<Func<DbFileProviderType, IFeatureLocalRepository>>()(DbFileProviderType.V1).GetAllFeatures());
         Assert.True(container.Instance.Resolve<ISyncVersionProvider>().GetIsSyncRequired());
+    }
+
+    [Fact]
+    public async Task FeatureTreeMigration_KeepsTheSolutionIdsOfAVersion1Store()
+    {
+        WriteConfig();
+        var tree = Use(c => c.Resolve<Func<DbFileProviderType, IFeatureTreeLocalRepository>>()(DbFileProviderType.V1));
+        await tree.CreateOrUpdateFeatureCache([new FeatureTreeElement { Id = "empower.A", IsEnabled = true, SolutionIds = ["s1"] }], 1);
+
+        await Migrate(MigrationStage.Finalize);
+
+        Assert.Equal(["s1"], (await tree.GetAllFeatures(2, new FeatureFilterOptions())).Single().SolutionIds);
     }
 
     [Fact]
@@ -405,6 +437,7 @@ public sealed class MigrationTests : IDisposable
         Touch("a", legacy, "srv", "ThumbnailLarge", "a.png");
         Touch("b", legacy, "srv", "BinaryFiles", "b.bin");
         Touch("c", legacy, "srv", "Presentations", "c.pptx");
+        Touch("d", legacy, "srv", "Presentations", "b.bin");
         Touch("o", legacy, "other", "o.txt");
         Touch("l", legacy, "Logs", "l.log");
         var migration = new SlidesSyncBinaryDataMigration(appInfo, new ManifestPathProvider(appInfo),
@@ -417,6 +450,7 @@ public sealed class MigrationTests : IDisposable
         var target = Path.Combine(legacy, "data", "srv");
         Assert.Equal(["BinaryFiles", "ThumbnailLarge", "UserPreferences.db"], Names(target));
         Assert.Equal(["b.bin", "c.pptx"], Names(Path.Combine(target, "BinaryFiles")));
+        Assert.Equal("b", File.ReadAllText(Path.Combine(target, "BinaryFiles", "b.bin")));
     }
 
     [Fact]
@@ -427,6 +461,7 @@ public sealed class MigrationTests : IDisposable
         Touch("old", legacy, "default", "UserPreferences.db");
         Touch("x", legacy, "default", "extra.txt");
         Touch("x", legacy, "customer", "logo.png");
+        Touch("x", legacy, "Temp", "keep.txt");
         Touch("{}", legacy, "manifests", "product.json");
         Touch("new", legacy, "data", "Branding", "UserPreferences.db");
         var migration = new SlidesSyncBrandingDataMigration(appInfo, new ManifestPathProvider(appInfo));
@@ -434,7 +469,7 @@ public sealed class MigrationTests : IDisposable
         Assert.True(await migration.ShouldExecute(null, ProgramVersion));
         await migration.Execute();
 
-        Assert.Equal(["data", "manifests"], Names(legacy));
+        Assert.Equal(["Temp", "data", "manifests"], Names(legacy));
         Assert.Equal("old", File.ReadAllText(Path.Combine(legacy, "data", "Branding", "UserPreferences.db")));
     }
 

@@ -130,13 +130,12 @@ public class UiTests
         viewModel.ItemsToUpload.Clear();
         texts.Add(viewModel.NoOfFilesToUploadText);
 
-        // An emptied list keeps the singular text; it does not return to "nothing to save".
         Assert.Equal(new[]
         {
             SyncResources.Sync_NothingToSave,
             SyncResources.Sync_SavingElement,
             string.Format(SyncResources.Sync_SavingElements, 2),
-            SyncResources.Sync_SavingElement,
+            SyncResources.Sync_NothingToSave,
         }, texts);
     }
 

@@ -199,6 +199,14 @@ namespace Caltevia.Empower.DataClient.Sync.Migration.Migrations
                 Directory.Move(sourceDirectoryName, destinationDirectoryName);
             }
 
+            // Files directly in the data folder move as well; a clashing one lands beside the
+            // existing file as *.bck, as the config files do.
+            foreach (FileInfo fileInfo in dataFolder.GetFiles())
+            {
+                string destinationFileName = Path.Combine(destinationDataFolder, fileInfo.Name);
+                SafeMove(fileInfo.FullName, File.Exists(destinationFileName) ? destinationFileName + ".bck" : destinationFileName);
+            }
+
             // Failing to remove the emptied data folder only logs a warning, because everything it
             // held has already been moved.
             try

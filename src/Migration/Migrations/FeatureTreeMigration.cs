@@ -242,13 +242,14 @@ public class FeatureTreeMigration : MigrationBase
         foreach (var nonUniqueGroup in nonUniqueFeatureTreeFeatureElements)
         {
             // Duplicates are merged into one element that is enabled if any copy was enabled, with
-            // name and product ids from the first copy. For example, two copies, one disabled and
-            // one enabled, give one enabled element. Solution ids are not carried over.
+            // name, product and solution ids from the first copy. For example, two copies, one
+            // disabled and one enabled, give one enabled element.
             FeatureTreeElement featureElement = new FeatureTreeElement
             {
                 Id = nonUniqueGroup.Key,
                 Name = nonUniqueGroup.FirstOrDefault()?.Name,
                 ProductIds = nonUniqueGroup.FirstOrDefault()?.ProductIds,
+                SolutionIds = nonUniqueGroup.FirstOrDefault()?.SolutionIds,
                 IsEnabled = nonUniqueGroup.Any(e => e.IsEnabled)
             };
 

@@ -116,8 +116,14 @@ public class PrefixIdMigration : MigrationBase
         var mainFile = _empowerFileProvider.GetDbFilePath();
         var backupFile = _backupFileProvider.GetDbFilePath();
 
-        // Any copy left by an earlier failed run is deleted first, so File.Copy, which does not
-        // overwrite, cannot fail on an existing target.
+        // A copy left by an earlier failed run holds the untouched file, so it is put back over the
+        // half-migrated one first. It is then deleted, so File.Copy, which does not overwrite,
+        // cannot fail on an existing target.
+        if (_fileSystem.File.Exists(backupFile))
+        {
+            _fileSystem.File.Copy(backupFile, mainFile, true);
+        }
+
         RemoveBackupDbFile();
 
         if (_fileSystem.File.Exists(mainFile))

@@ -25,18 +25,18 @@ public class ProductManifestMigration : MigrationBase
 
         IMigrationResult migrationResult = new MigrationResult();
         // A full resync is requested only when a data kind switches from off to on. Turning one
-        // off, or leaving it unchanged, leaves FullSyncRequired false and the stored configuration
-        // untouched.
+        // off, or leaving it unchanged, leaves FullSyncRequired false.
         if (currentManifestConfiguration.SyncAdditionalData && !handledManifestConfiguration.SyncAdditionalData ||
             currentManifestConfiguration.SyncEavData && !handledManifestConfiguration.SyncEavData ||
             currentManifestConfiguration.SyncMailsData && !handledManifestConfiguration.SyncMailsData)
         {
             migrationResult.FullSyncRequired = true;
-
-            // The new configuration is recorded right away so the next start does not request
-            // another full resync for the same change.
-            _manifestManager.SetLastKnownManifestConfiguration(currentManifestConfiguration);
         }
+
+        // The configuration is recorded on every start, so the next start does not request
+        // another full resync for the same change, and a kind turned off is seen when it is
+        // turned on again.
+        _manifestManager.SetLastKnownManifestConfiguration(currentManifestConfiguration);
 
         return migrationResult;
     }

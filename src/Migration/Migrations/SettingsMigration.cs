@@ -161,7 +161,7 @@ public class SettingsMigration : MigrationBase
             yield return new KeyValuePair<string, string>("slides.UseForceUpdateAsDefaultShareMode", 
                 "client.slides.UseForceUpdateAsDefaultShareMode");
             yield return new KeyValuePair<string, string>("userprofiles.EnableProfileSearch", 
-                "client.shared.EAV.EnableProfileSearc");
+                "client.shared.EAV.EnableProfileSearch");
             yield return new KeyValuePair<string, string>("VersioningInCompanyLibraryEnabled", 
                 "backend.core.Versioning.InCompanyLibraryEnabled");
             yield return new KeyValuePair<string, string>("VersioningInUserLibraryEnabled",

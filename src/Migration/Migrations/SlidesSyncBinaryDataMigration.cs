@@ -137,10 +137,12 @@ IServiceConfiguration serviceConfiguration)
                     foreach (var file in sourceFolder.GetFiles())
                     {
                         var dest = Path.Combine(target, file.Name);
-                        // MoveTo throws if dest already exists, which stops the migration before
-                        // the old folder is deleted. Only top-level files are merged, and
-                        // subfolders are discarded with the source.
-                        file.MoveTo(dest);
+                        // An existing file is kept, as for the top-level files. Only top-level
+                        // files are merged, and subfolders are discarded with the source.
+                        if (!File.Exists(dest))
+                        {
+                            file.MoveTo(dest);
+                        }
                     }
                 }
             }

@@ -120,10 +120,10 @@ public class SlidesSyncBrandingDataMigration(
         var directoryInfo = new DirectoryInfo(basePath);
         foreach (var subDirectoryInfo in directoryInfo.GetDirectories())
         {
-            // Unlike the binary migration, these comparisons are case-sensitive. A folder named
-            // "logs" or "Data" would be picked up and deleted by Execute.
-            if (!this.NotMigratedDirectoryNames.Contains(subDirectoryInfo.Name) && 
-                !manifestPaths.Contains(subDirectoryInfo.FullName))
+            // As in the binary migration, these comparisons ignore case, so a folder named "logs"
+            // or "Data" is kept.
+            if (!this.NotMigratedDirectoryNames.Contains(subDirectoryInfo.Name, StringComparer.InvariantCultureIgnoreCase) && 
+                !manifestPaths.Contains(subDirectoryInfo.FullName, StringComparer.InvariantCultureIgnoreCase))
             {
                 result.Add(subDirectoryInfo.FullName);
             }
