@@ -74,7 +74,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
 
         private readonly IServiceConfiguration _svcConfig;
 
-        private readonly Lazy<SyncNotStartedViewModel> _syncNotStartetViewModel;
+        private readonly Lazy<SyncNotStartedViewModel> _syncNotStartedViewModel;
 
         private readonly Lazy<SyncRunningControlViewModel> _syncRunningControlViewModel;
 
@@ -120,7 +120,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
         /// Guards _enqueuedPaths. Event threads add to the list and the dispatcher drains it, so
         /// both sides take this lock.
         /// </summary>
-        private readonly object _enquedPathsLockObject = new object();
+        private readonly object _enqueuedPathsLockObject = new object();
 
         /// <summary>
         /// Guards the swap of _enqueueCompletionSource in HandleUploadEnqueued.
@@ -134,7 +134,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
 
         private readonly Dispatcher _dispatcher;
 
-        private readonly DelayedOneTimeAction _delayedSaveEnquequedBallonTip;
+        private readonly DelayedOneTimeAction _delayedSaveEnqueuedBalloonTip;
 
         /// <summary>
         /// Completed by ShowSaveEnqueuedMessage once the enqueued paths are in ItemsToUpload.
@@ -161,10 +161,10 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
             IRegisterSyncStateEvents registerSyncStateEvents,
             IRaiseSyncStateEvents raiseSyncStateEvents,
             SharedCommandProvider sharedCommandProvider,
-            IWebEndpointChecker wenEndpointChecker,
+            IWebEndpointChecker webEndpointChecker,
             Func<DbFileProviderType, ISyncIndexService> createSyncIndexService,
             IAutoDiscovery autoDiscovery,
-            caltevia.empower.DataClient.Common.Contracts.IRegistryAccessor registryAccessor,
+            IRegistryAccessor registryAccessor,
             IRegisterUploadEvents registerUploadEvents,
             IBrandingColorProvider brandingColorProvider,
             ITokenHandler tokenHandler,
@@ -220,7 +220,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                     _sharedCommandProvider.FullApplicationResetRestartRequestCommand,
                     _sharedCommandProvider.ClearLocalCacheRequestCommand,
                     _svcConfig,
-                    wenEndpointChecker,
+                    webEndpointChecker,
                     createSyncIndexService,
                     _logWrapper,
                     raiseSyncStateEvents,
@@ -234,7 +234,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
 
             _authorizationProblemControlViewModel =
                 new Lazy<AuthorizationProblemControlViewModel>(() => new AuthorizationProblemControlViewModel(_sharedCommandProvider.SyncCommand, _sharedCommandProvider.OpenConfigurationFolderCommand));
-            _syncNotStartetViewModel = new Lazy<SyncNotStartedViewModel>(() => new SyncNotStartedViewModel(_sharedCommandProvider.SyncCommand, registryAccessor));
+            _syncNotStartedViewModel = new Lazy<SyncNotStartedViewModel>(() => new SyncNotStartedViewModel(_sharedCommandProvider.SyncCommand, registryAccessor));
             _directoryNotFoundControlViewModel = new Lazy<DirectoryNotFoundControlViewModel>(() => new DirectoryNotFoundControlViewModel(_sharedCommandProvider.SyncCommand, _svcConfig));
             _unauthorizedControlViewModel = new Lazy<UnauthorizedControlViewModel>(() => new UnauthorizedControlViewModel(_sharedCommandProvider.SyncCommand));
             _saveProgressControlViewModel = new Lazy<SaveProgressControlViewModel>(() => new SaveProgressControlViewModel(_logWrapper));
@@ -267,7 +267,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
             // Debounces enqueue events. Each enqueue calls Start, and ShowSaveEnqueuedMessage runs
             // 500 ms later, so a burst of enqueues produces one balloon that covers every path
             // collected so far.
-            _delayedSaveEnquequedBallonTip = new ThreadingTimerDelayedOneTimeAction(TimeSpan.FromMilliseconds(500), ShowSaveEnqueuedMessage, SynchronizationContext.Current);
+            _delayedSaveEnqueuedBalloonTip = new ThreadingTimerDelayedOneTimeAction(TimeSpan.FromMilliseconds(500), ShowSaveEnqueuedMessage, SynchronizationContext.Current);
 
             // Upload handlers are attached only after _dispatcher and the debounce action exist,
             // because the handlers use both.
@@ -380,7 +380,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                     {
                         try
                         {
-                            lock (_enquedPathsLockObject)
+                            lock (_enqueuedPathsLockObject)
                             {
                                 var content = new FancyBalloon();
                                 // Takes a snapshot so the loop works on a fixed list. New enqueues
@@ -473,7 +473,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
             {
                 // The debounce is restarted before the path is recorded. This is fine only because
                 // the callback runs 500 ms later, after the AddRange below has normally finished.
-                _delayedSaveEnquequedBallonTip.Start();
+                _delayedSaveEnqueuedBalloonTip.Start();
                 lock (_taskCompletionSourceLockObject)
                 {
                     // We need a new task completion source only if the previous one is completed.
@@ -485,7 +485,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                     }
                 }
 
-                lock (_enquedPathsLockObject)
+                lock (_enqueuedPathsLockObject)
                 {
                     _enqueuedPaths.AddRange(arguments.EnqueuedPaths);
                 }
@@ -796,7 +796,7 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                             ShowCurrentHostedControl(notificationMessage, notifyIcon);
                             break;
                         case SyncState.NeverStarted:
-                            CurrentHostedControlViewModel = _syncNotStartetViewModel.Value;
+                            CurrentHostedControlViewModel = _syncNotStartedViewModel.Value;
                             break;
                         case SyncState.NotRunningNetworkDirectoryNotFound:
                             CurrentHostedControlViewModel = _directoryNotFoundControlViewModel.Value;

@@ -30,7 +30,7 @@ namespace Caltevia.Empower.DataClient.Sync.Views
         private WebView2 _webBrowser;
         private SemaphoreSlim _semaphoreSignal;
         private Uri _responseUri;
-        private BrowserResultState _userCancel;
+        private BrowserResultState _resultState;
         private string _body;
         private string[] _endUrls;
         private readonly bool _allowSingleSignOnUsingOsPrimaryAccount = true;
@@ -57,7 +57,7 @@ namespace Caltevia.Empower.DataClient.Sync.Views
             _responseUri = null;
             _body = null;
             _endUrls = endUrls;
-            _userCancel = BrowserResultState.UserCancel;
+            _resultState = BrowserResultState.UserCancel;
 
             // Invoke returns the async lambda's Task, which is awaited here; the UI thread is not
             // held while WaitAsync waits.
@@ -84,7 +84,7 @@ namespace Caltevia.Empower.DataClient.Sync.Views
 
                 // Released either by reaching an end URL or by the window's Closed handler.
                 await _semaphoreSignal.WaitAsync();
-                return new WebBrowserData { Uri = _responseUri, Body = _body, State = _userCancel };
+                return new WebBrowserData { Uri = _responseUri, Body = _body, State = _resultState };
             });
 
             return result;
@@ -126,7 +126,7 @@ namespace Caltevia.Empower.DataClient.Sync.Views
 
                 // Cancelling keeps the current page, whose HTML is captured as the body.
                 e.Cancel = true;
-                _userCancel = BrowserResultState.Success;
+                _resultState = BrowserResultState.Success;
                 _responseUri = new Uri(e.Uri);
                 _body = await _webBrowser.CoreWebView2.ExecuteScriptAsync("document.documentElement.outerHTML");
                 // ExecuteScriptAsync returns a JSON string literal, e.g. "\"<html>…\"" becomes

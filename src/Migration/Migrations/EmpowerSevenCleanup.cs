@@ -26,21 +26,21 @@ namespace Caltevia.Empower.DataClient.Sync.Migration.Migrations
         public override Task<IMigrationResult> Execute()
         {
             // Execute assumes the folder exists; ShouldExecute returns false when it does not.
-            var cydaDexDirectoryInfo = new DirectoryInfo(_applicationInfo.GetApplicationDataPath(false));
+            var applicationDataDirectoryInfo = new DirectoryInfo(_applicationInfo.GetApplicationDataPath(false));
 
-            foreach (var file in GetFilesToRemove(cydaDexDirectoryInfo))
+            foreach (var file in GetFilesToRemove(applicationDataDirectoryInfo))
             {
                 // The paths were listed from the folder just before, but a file or folder removed
                 // in between makes this throw and stops the remaining cleanup.
                 File.Delete(file);
             }
 
-            foreach (var directoryName in GetDirectoriesToRemove(cydaDexDirectoryInfo))
+            foreach (var directoryName in GetDirectoriesToRemove(applicationDataDirectoryInfo))
             {
                 Directory.Delete(directoryName, true);
             }
 
-            CleanupLogFiles(cydaDexDirectoryInfo);
+            CleanupLogFiles(applicationDataDirectoryInfo);
 
             return Task.FromResult<IMigrationResult>(new MigrationResult() { FullSyncRequired = false });
         }
@@ -53,27 +53,27 @@ namespace Caltevia.Empower.DataClient.Sync.Migration.Migrations
                 return Task.FromResult(false);
             }
 
-            var cydaDexDirectoryInfo = new DirectoryInfo(path);
-            if (GetFilesToRemove(cydaDexDirectoryInfo).Any())
+            var applicationDataDirectoryInfo = new DirectoryInfo(path);
+            if (GetFilesToRemove(applicationDataDirectoryInfo).Any())
             {
                 return Task.FromResult(true);
             }
 
-            if (GetDirectoriesToRemove(cydaDexDirectoryInfo).Any())
+            if (GetDirectoriesToRemove(applicationDataDirectoryInfo).Any())
             {
                 return Task.FromResult(true);
             }
 
             // GetDirectories with a plain name matches only a subfolder with exactly that name, so
             // at most one result is expected.
-            var logDirectoryInfo = cydaDexDirectoryInfo.GetDirectories("Logs").FirstOrDefault();
+            var logDirectoryInfo = applicationDataDirectoryInfo.GetDirectories("Logs").FirstOrDefault();
 
             return Task.FromResult(logDirectoryInfo != null && logDirectoryInfo.GetFiles("*.log").Any());
         }
 
-        private void CleanupLogFiles(DirectoryInfo cydaDexDirectoryInfo)
+        private void CleanupLogFiles(DirectoryInfo applicationDataDirectoryInfo)
         {
-            var logDirectoryInfo = cydaDexDirectoryInfo.GetDirectories("Logs").FirstOrDefault();
+            var logDirectoryInfo = applicationDataDirectoryInfo.GetDirectories("Logs").FirstOrDefault();
             if (logDirectoryInfo == null)
             {
                 return;

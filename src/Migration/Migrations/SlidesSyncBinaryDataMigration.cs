@@ -18,12 +18,12 @@ using Caltevia.Empower.DataClient.Sync.Shared.Migration.Models;
 /// </summary>
 public class SlidesSyncBinaryDataMigration(
 IApplicationInfo applicationInfo,
-IManifestPathProvider manifestDataRequestManager,
+IManifestPathProvider manifestPathProvider,
 IServiceConfiguration serviceConfiguration)
     : MigrationBase
 {
     private readonly IApplicationInfo _applicationInfo = applicationInfo;
-    private readonly IManifestPathProvider _manifestDataRequestManager = manifestDataRequestManager;
+    private readonly IManifestPathProvider _manifestPathProvider = manifestPathProvider;
     private readonly IServiceConfiguration _serviceConfiguration = serviceConfiguration;
     /// <summary>
     /// Only these top-level files are moved. All other loose files are lost when the source
@@ -174,7 +174,7 @@ IServiceConfiguration serviceConfiguration)
     {
         var result = new List<string>();
         var basePath = _applicationInfo.GetApplicationDataPath(global: false);
-        var manifestPaths = _manifestDataRequestManager.GetPossibleManifestDirectories().ToList();
+        var manifestPaths = _manifestPathProvider.GetPossibleManifestDirectories().ToList();
         if (!Directory.Exists(basePath))
         {
             return result;

@@ -17,11 +17,11 @@ using Caltevia.Empower.DataClient.Sync.Shared.Migration.Models;
 /// </summary>
 public class SlidesSyncBrandingDataMigration(
     IApplicationInfo applicationInfo,
-    IManifestPathProvider manifestDataRequestManager)
+    IManifestPathProvider manifestPathProvider)
     : MigrationBase
 {
     private readonly IApplicationInfo _applicationInfo = applicationInfo;
-    private readonly IManifestPathProvider _manifestDataRequestManager = manifestDataRequestManager;
+    private readonly IManifestPathProvider _manifestPathProvider = manifestPathProvider;
 
     private IEnumerable<string> FilesToMigrate
     {
@@ -111,7 +111,7 @@ public class SlidesSyncBrandingDataMigration(
     {
         var result = new List<string>();
         var basePath = _applicationInfo.GetApplicationDataPath(global: true);
-        var manifestPaths = _manifestDataRequestManager.GetPossibleManifestDirectories().ToList();
+        var manifestPaths = _manifestPathProvider.GetPossibleManifestDirectories().ToList();
         if (!Directory.Exists(basePath))
         {
             return result;
