@@ -70,7 +70,7 @@ namespace Caltevia.Empower.DataClient.Sync
                     NotifyIcon.DataContext = locator.SyncViewModel;
                 }
 
-                var locatorProvider = (Sync.IoC.ViewModelLocatorProvider)FindResource("LocatorProvider");
+                var locatorProvider = (ViewModelLocatorProvider)FindResource("LocatorProvider");
                 if (locatorProvider != null)
                 {
                     locatorProvider.Locator = locator;
@@ -108,13 +108,13 @@ namespace Caltevia.Empower.DataClient.Sync
             {
                 // Shutdown returns false when the local web host did not stop within 3 seconds, or
                 // when stopping threw.
-                var timerStopped = _loader.Shutdown();
+                var serviceHandlerStopped = _loader.Shutdown();
                 NotifyIcon?.Dispose();
 
                 base.OnExit(e);
 
                 // Environment.Exit(0) reports success even on a forced quit.
-                if (!timerStopped)
+                if (!serviceHandlerStopped)
                 {
                     // Forcing quit all - waiting 3 seconds for service hander task to stop did not work
                     Environment.Exit(0);

@@ -140,10 +140,10 @@ namespace Caltevia.Empower.DataClient.Sync
                 InitializeContainerRegistration(options.AdditionalPopulateContainerAction);
 
                 //We can only continue if the database contains the platformtype - this setting is only available in SKE, so we fall back to SK otherwise
-                var dbFileFactory = ComponentContainer.Resolve<Func<DbFileProviderType, ISettingsLocalRepository>>();
+                var createSettingsLocalRepository = ComponentContainer.Resolve<Func<DbFileProviderType, ISettingsLocalRepository>>();
                 // The primary settings database is read before migrations run, to decide whether
                 // migrations apply at all.
-                _settingsLocalRepository = dbFileFactory(DbFileProviderType.Primary);
+                _settingsLocalRepository = createSettingsLocalRepository(DbFileProviderType.Primary);
                 var allSettings = await _settingsLocalRepository.GetAllSettings();
                 var platformType = allSettings.GetSettingValue<CorePlatformType>(SyncSettings.CorePlatformType);
 
@@ -285,7 +285,7 @@ namespace Caltevia.Empower.DataClient.Sync
         {
             try
             {
-                var timerStopped = true;
+                var serviceHandlerStopped = true;
                 _uploadService?.StopUploadTimer();
 
                 if (_serviceHandlerTask != null)
@@ -293,12 +293,12 @@ namespace Caltevia.Empower.DataClient.Sync
                     // Cancelling the token makes RunAsync begin a graceful stop of the web host.
                     _serviceHandlerCancellationTokenSource.Cancel();
                     // If the host task faulted, Wait throws, and the catch returns false.
-                    timerStopped = _serviceHandlerTask.Wait(3000);
+                    serviceHandlerStopped = _serviceHandlerTask.Wait(3000);
                 }
 
                 _initialized = false;
 
-                return timerStopped;
+                return serviceHandlerStopped;
             }
             catch (Exception e)
             {
@@ -418,10 +418,10 @@ namespace Caltevia.Empower.DataClient.Sync
 
         private async Task PrepareCaches()
         {
-            var iApplicationInfo = ComponentContainer.Resolve<IApplicationInfo>();
+            var applicationInfo = ComponentContainer.Resolve<IApplicationInfo>();
 
             // Tags are prefetched only in local-cache mode. Otherwise warm-up does nothing.
-            if (iApplicationInfo.ModeWithLocalCache)
+            if (applicationInfo.ModeWithLocalCache)
             {
                 var offlineTagService = ComponentContainer.Resolve<IOfflineTagService>();
                 await offlineTagService.GetAllTagsInLibrary();

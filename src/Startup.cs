@@ -106,17 +106,17 @@ namespace Caltevia.Empower.DataClient.Sync
                 // ConfigureServices; the same applies to FileHub and ThumbnailHub below.
                 routes.MapHub<CorporateDesignHub>("/CorporateDesignHub", options =>
                     {
-                        const int mib = 512 * 1024; //512 kib
-                        options.ApplicationMaxBufferSize = mib;
-                        options.TransportMaxBufferSize = mib;
+                        const int maxBufferSize = 512 * 1024; //512 kib
+                        options.ApplicationMaxBufferSize = maxBufferSize;
+                        options.TransportMaxBufferSize = maxBufferSize;
                     });
                 routes.MapHub<StampHub>("/StampHub");
                 routes.MapHub<SettingsHub>("/SettingsHub");
                 routes.MapHub<FileHub>("/FileHub", options =>
                 {
-                    const int mib = 512 * 1024; //512 kib
-                    options.ApplicationMaxBufferSize = mib;
-                    options.TransportMaxBufferSize = mib;
+                    const int maxBufferSize = 512 * 1024; //512 kib
+                    options.ApplicationMaxBufferSize = maxBufferSize;
+                    options.TransportMaxBufferSize = maxBufferSize;
                 });
                 routes.MapHub<FeatureHub>("/FeatureHub");
                 routes.MapHub<LockingHub>("/LockingHub");
@@ -136,9 +136,9 @@ namespace Caltevia.Empower.DataClient.Sync
                 routes.MapHub<FavoriteHub>("/FavoriteHub");
                 routes.MapHub<ThumbnailHub>("/ThumbnailHub", options =>
                 {
-                    const int mib = 512 * 1024; //512 kib
-                    options.ApplicationMaxBufferSize = mib;
-                    options.TransportMaxBufferSize = mib;
+                    const int maxBufferSize = 512 * 1024; //512 kib
+                    options.ApplicationMaxBufferSize = maxBufferSize;
+                    options.TransportMaxBufferSize = maxBufferSize;
                 });
                 routes.MapHub<AutocompletionHub>("/AutocompletionHub");
                 routes.MapHub<VersionHistoryHub>("/VersionHistoryHub");

@@ -46,12 +46,12 @@ namespace Caltevia.Empower.DataClient.Sync.Plugin
             return LongRunningPluginTask.Start<PluginWebBrowserData>(
                 async (cts) =>
                 {
-                    var d = await _webBrowserCore.NavigateAndGetResult(startUrl, endUrls);
+                    var browserData = await _webBrowserCore.NavigateAndGetResult(startUrl, endUrls);
                     return new PluginWebBrowserData
                     {
-                        Body = d.Body,
-                        Uri = d.Uri,
-                        State = d.State == BrowserResultState.Success ? PluginBrowserResultState.Success : PluginBrowserResultState.Cancelled,
+                        Body = browserData.Body,
+                        Uri = browserData.Uri,
+                        State = browserData.State == BrowserResultState.Success ? PluginBrowserResultState.Success : PluginBrowserResultState.Cancelled,
                     };
                 });
         }

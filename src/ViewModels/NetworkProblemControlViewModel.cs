@@ -3,14 +3,14 @@ using Caltevia.Empower.DataClient.Sync.Properties;
 
 namespace Caltevia.Empower.DataClient.Sync.ViewModels;
 /// <summary>
-/// Constructor parameter shares the property's name, so "this." is required to assign the property.
+/// Failure screen for a network problem, offering a retry and the diagnose tool.
 /// </summary>
 public class NetworkProblemControlViewModel : HostedControlBaseViewModel
 {
-    public NetworkProblemControlViewModel(ICommand syncCommand, ICommand StartDiagnoseToolCommand)
+    public NetworkProblemControlViewModel(ICommand syncCommand, ICommand startDiagnoseToolCommand)
     {
         SyncCommand = syncCommand;
-        this.StartDiagnoseToolCommand = StartDiagnoseToolCommand;
+        StartDiagnoseToolCommand = startDiagnoseToolCommand;
     }
     
     public ICommand SyncCommand { get; }

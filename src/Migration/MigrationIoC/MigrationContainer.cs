@@ -31,34 +31,34 @@ namespace Caltevia.Empower.DataClient.Sync.Migration.MigrationIoC
 
         private IContainer Build()
         {
-            var c = new ContainerBuilder();
+            var builder = new ContainerBuilder();
             // Migrations are registered before the modules, so their defaults come first.
-            RegisterMigrations(c);
+            RegisterMigrations(builder);
 
-            c.RegisterModule<LogModule>();
-            c.RegisterModule<CommonTypesModule>();
-            c.RegisterModule<ConfigurationModule>();
-            c.RegisterModule<RegistryModule>();
-            c.RegisterModule<CommunicationEventsModule>();
-            c.RegisterModule<DbFileProviderModule>();
-            c.RegisterModule<CacheModule>();
-            c.RegisterModule<ServiceModule>();
+            builder.RegisterModule<LogModule>();
+            builder.RegisterModule<CommonTypesModule>();
+            builder.RegisterModule<ConfigurationModule>();
+            builder.RegisterModule<RegistryModule>();
+            builder.RegisterModule<CommunicationEventsModule>();
+            builder.RegisterModule<DbFileProviderModule>();
+            builder.RegisterModule<CacheModule>();
+            builder.RegisterModule<ServiceModule>();
 
-            c.RegisterType<ManifestPathProvider>().As<IManifestPathProvider>();
-            c.RegisterType<ManifestJsonReader>().As<IManifestJsonReader>();
+            builder.RegisterType<ManifestPathProvider>().As<IManifestPathProvider>();
+            builder.RegisterType<ManifestJsonReader>().As<IManifestJsonReader>();
             // Single instance, so the manifest configuration is computed once per container; the
             // path provider and reader above get a fresh instance per resolve.
-            c.RegisterType<ManifestConfigurationProvider>().As<IManifestConfigurationProvider>().SingleInstance();
-            c.RegisterType<MigrationOrchestrator>().As<IMigrationOrchestrator>();
-            c.RegisterType<SettingsLocalRepository>().As<ISettingsLocalRepository>();
-            c.RegisterType<FeatureLocalRepository>().As<IFeatureLocalRepository>();
-            c.RegisterType<FeatureTreeLocalRepository>().As<IFeatureTreeLocalRepository>();
+            builder.RegisterType<ManifestConfigurationProvider>().As<IManifestConfigurationProvider>().SingleInstance();
+            builder.RegisterType<MigrationOrchestrator>().As<IMigrationOrchestrator>();
+            builder.RegisterType<SettingsLocalRepository>().As<ISettingsLocalRepository>();
+            builder.RegisterType<FeatureLocalRepository>().As<IFeatureLocalRepository>();
+            builder.RegisterType<FeatureTreeLocalRepository>().As<IFeatureTreeLocalRepository>();
 
             // The command-line settings object is captured when the container is built, so every
             // resolve shares that one instance.
-            c.RegisterInstance(CommandLineSettingsProvider.Instance.CommandLineSettings).As<ICommandLineSettings>();
+            builder.RegisterInstance(CommandLineSettingsProvider.Instance.CommandLineSettings).As<ICommandLineSettings>();
 
-            return c.Build();
+            return builder.Build();
         }
 
         private void RegisterMigrations(ContainerBuilder builder)

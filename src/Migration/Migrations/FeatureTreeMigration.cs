@@ -196,8 +196,8 @@ public class FeatureTreeMigration : MigrationBase
         }
 
         using StreamReader reader = new StreamReader(migrationScriptStream);
-        string javaScriptFeatureMappingJson = await reader.ReadToEndAsync();
-        return JsonConvert.DeserializeObject<FeatureTreeVersionMapping>(javaScriptFeatureMappingJson);
+        string featureMappingJson = await reader.ReadToEndAsync();
+        return JsonConvert.DeserializeObject<FeatureTreeVersionMapping>(featureMappingJson);
     }
 
     /// <summary>
