@@ -188,8 +188,6 @@ namespace Caltevia.Empower.DataClient.Sync
                 //Do this after migration
                 DeleteBackupDb();
 
-                var serviceConfiguration = ComponentContainer.Resolve<IServiceConfiguration>();
-
                 if (options.InitializePlugins)
                 {
                     await InitializePlugins();
@@ -369,7 +367,7 @@ namespace Caltevia.Empower.DataClient.Sync
 
         private async Task InstantiateSingletonServices(bool useScheduling, bool useUi)
         {
-            var serviceConfiguration = ComponentContainer.Resolve<IServiceConfiguration>();
+            ComponentContainer.Resolve<IServiceConfiguration>();
 
             if (useScheduling)
             {

@@ -605,29 +605,27 @@ namespace Caltevia.Empower.DataClient.Sync.IoC
                                     return;
                                 }
 
+                                var content = new FancyBalloon();
+                                var balloonVM = new UploadFinishedNotificationViewModel(vmToRemove.Name);
+                                content.DataContext = balloonVM;
+                                App.CurrentApp.NotifyIcon?.ShowCustomBalloon(
+                                    content,
+                                    PopupAnimation.Slide,
+                                    MESSAGE_NOTIFICATION_DISPLAY_LENGTH_IN_MS);
+
+                                _saveProgressControlViewModel.Value.ItemsToUpload.Remove(vmToRemove);
+
+                                // An emptied list returns the panel to the default view.
+                                // Panels set by sync state changes in the meantime are
+                                // replaced.
+                                if (_saveProgressControlViewModel.Value.ItemsToUpload.Count == 0)
                                 {
-                                    var content = new FancyBalloon();
-                                    var balloonVM = new UploadFinishedNotificationViewModel(vmToRemove.Name);
-                                    content.DataContext = balloonVM;
-                                    App.CurrentApp.NotifyIcon?.ShowCustomBalloon(
-                                        content,
-                                        PopupAnimation.Slide,
-                                        MESSAGE_NOTIFICATION_DISPLAY_LENGTH_IN_MS);
-
-                                    _saveProgressControlViewModel.Value.ItemsToUpload.Remove(vmToRemove);
-
-                                    // An emptied list returns the panel to the default view.
-                                    // Panels set by sync state changes in the meantime are
-                                    // replaced.
-                                    if (_saveProgressControlViewModel.Value.ItemsToUpload.Count == 0)
-                                    {
-                                        CurrentHostedControlViewModel = _defaultControlViewModel.Value;
-                                    }
-
-                                    // The folder is removed only after a successful upload. Failed
-                                    // uploads keep theirs.
-                                    RemoveUploadDirectory(arguments.Path).DoNotAwait(_logWrapper);
+                                    CurrentHostedControlViewModel = _defaultControlViewModel.Value;
                                 }
+
+                                // The folder is removed only after a successful upload. Failed
+                                // uploads keep theirs.
+                                RemoveUploadDirectory(arguments.Path).DoNotAwait(_logWrapper);
                             }
                             catch (Exception ex)
                             {

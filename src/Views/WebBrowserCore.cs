@@ -61,7 +61,7 @@ namespace Caltevia.Empower.DataClient.Sync.Views
 
             // Invoke returns the async lambda's Task, which is awaited here; the UI thread is not
             // held while WaitAsync waits.
-            var result = await _mainThreadDispatcher.Invoke(async () =>
+            return await _mainThreadDispatcher.Invoke(async () =>
             {
                 InitWebBrowser(_options);
 
@@ -86,8 +86,6 @@ namespace Caltevia.Empower.DataClient.Sync.Views
                 await _semaphoreSignal.WaitAsync();
                 return new WebBrowserData { Uri = _responseUri, Body = _body, State = _resultState };
             });
-
-            return result;
         }
 
         private void InitWebBrowser(WebBrowserOptions options)

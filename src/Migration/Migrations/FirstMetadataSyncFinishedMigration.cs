@@ -35,8 +35,7 @@ public class FirstMetadataSyncFinishedMigration : MigrationBase
 
     public override async Task<bool> ShouldExecute(Version? previousSyncVersion, Version currentSyncVersion)
     {
-        bool requiresMigration = !(await _firstMetadataSyncFinishedService.GetIsFirstMetadataSyncFinished());
-        return requiresMigration;
+        return !(await _firstMetadataSyncFinishedService.GetIsFirstMetadataSyncFinished());
     }
 
     public override async Task<IMigrationResult> Execute()
