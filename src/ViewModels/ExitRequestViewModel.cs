@@ -4,8 +4,7 @@ using Caltevia.Empower.DataClient.Sync.Properties;
 
 namespace Caltevia.Empower.DataClient.Sync.ViewModels;
 /// <summary>
-/// Asks the user to confirm quitting. It is the only screen here that collapses when the window is
-/// closed.
+/// Asks the user to confirm quitting, and collapses when the window is closed.
 /// </summary>
 public class ExitRequestViewModel : HostedControlBaseViewModel
 {
